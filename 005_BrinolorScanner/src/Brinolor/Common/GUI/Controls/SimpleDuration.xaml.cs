@@ -1,0 +1,54 @@
+using System;
+
+using Xamarin.Forms;
+
+namespace Brinolor.Common.GUI.Controls
+{
+    public partial class SimpleDuration : ContentView
+    {
+        public SimpleDuration()
+        {
+            InitializeComponent();
+
+        }
+
+        static void OnDurationPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var n = (TimeSpan)newValue;
+            var sd = bindable as SimpleDuration;
+            // Stops the Completed handler from writing Duration back while the view is being
+            // filled.
+            sd.BlockNotify = true;
+
+            // Minutes is the minutes part, not the total. For example, 90 s shows as 1.5 minutes,
+            // 30 s as 30 seconds, and exactly 1 h (Minutes = 0) as 3600 seconds.
+            if (n.Minutes > 0)
+            {
+                sd.tbValue.Text = n.TotalMinutes.ToString();
+                sd.pRange.SelectedIndex = 0;
+            }
+            else
+            {
+                sd.tbValue.Text = n.TotalSeconds.ToString();
+                sd.pRange.SelectedIndex = 1;
+            }
+            sd.BlockNotify = false;
+        }
+        public TimeSpan Duration { get; set; }
+
+        private void tbValue_Completed(object sender, EventArgs e)
+        {
+            if (BlockNotify) return;
+            var d = 0f;
+            // Text that fails to parse becomes a zero duration.
+            if (!float.TryParse(tbValue.Text, out d))
+            {
+                d = 0;
+            }
+
+            Duration = pRange.SelectedIndex == 0 ? TimeSpan.FromMinutes(d) : TimeSpan.FromSeconds(d);
+        }
+
+        private bool BlockNotify;
+    }
+}

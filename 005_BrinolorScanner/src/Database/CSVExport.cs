@@ -1,0 +1,172 @@
+using Serilog;
+using Brinolor.BeaconsLib;
+using Brinolor.BeaconsLib.Alerts;
+using Brinolor.BeaconsLib.Events.Alerts;
+using Brinolor.BeaconsLib.Sensors;
+using Brinolor.BeaconsLib.Sensors.Accelerometer;
+using Brinolor.BeaconsLib.Sensors.BPW34S;
+using Brinolor.BeaconsLib.Sensors.HDC1010;
+using Brinolor.BeaconsLib.Sensors.SHT20;
+using Brinolor.Common.Alerts;
+using Brinolor.Common.Extensions;
+using Brinolor.Scanner.Models.Alerts;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Plugin.Messaging;
+using System.Globalization;
+using System.Resources;
+using PCLStorage;
+using CsvHelper;
+using CsvHelper.Configuration;
+using Brinolor.Scanner.Models.Common;
+using Brinolor.Scanner.Models.Bluetooth;
+
+namespace Brinolor.Scanner.Database
+{
+	public static class CSVExport
+	{
+		/// <summary>
+		/// Writes one semicolon-separated CSV per known sensor, named after the sensor type;
+		/// returns false on any failure, after reporting it.
+		/// </summary>
+		public static async Task<bool> ExportReadings(BrinolorBeaconBase t_Beacon)
+		{
+			try
+			{
+				NumberFormatInfo nfi = new NumberFormatInfo();
+				// Decimal mark comes from settings so the file opens correctly in the user's
+				// spreadsheet locale; with "," the delimiter must stay ";".
+				nfi.NumberDecimalSeparator = SettingsVM.Static.ExportDecimalMark;
+				String df = SettingsVM.Static.ExportDateFormat;
+
+				foreach (var sensor in t_Beacon.Sensors)
+				{
+					if (sensor.Type == BeaconsLib.Sensors.en_SensorsTypes.Unknown) continue;
+
+					using (var textWriter = new System.IO.StringWriter())
+					{
+						// HasExcelSeparator emits a "sep=;" first line so Excel picks the
+						// delimiter regardless of locale.
+						var csv = new CsvHelper.CsvWriter(textWriter, new CsvConfiguration() { HasExcelSeparator = true, Delimiter = ";", UseExcelLeadingZerosFormatForNumerics = true });
+						var writedHeader = false;
+						if (sensor.Readings != null)
+							foreach (var single in sensor.Readings)
+							{
+								if (single is ISensorItem_DateValue)
+								{
+									var tmp = new
+									{
+										Time = (single as ISensorItem_DateValue).Date.ToString(df),
+										Value = (single as ISensorItem_DateValue).Value.ToString("F2", nfi)
+									};
+
+									// The header is written lazily from the first record's shape,
+									// so a sensor with no readings produces an empty file that
+									// still gets saved.
+									if (!writedHeader)
+									{
+										csv.WriteHeader(tmp.GetType());
+										writedHeader = true;
+									}
+									csv.WriteRecord(tmp);
+								}
+								else throw new NotImplementedException(single.GetType().ToString());
+							}
+						// An existing file of the same name is replaced, so each export overwrites
+						// the previous one for that sensor.
+						await ExportsCommon.SaveFile(t_Beacon, sensor.Type + ".csv", textWriter.ToString());
+					}
+				}
+				return true;
+			}
+			catch (Exception exc)
+			{
+				HockeyApp.MetricsManager.TrackEvent("CSVExport_ReadingsError",
+					new Dictionary<string, string> { { "Exception", exc.ToStringSafe() } },
+					new Dictionary<string, double>());
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// One CSV per alert script name, with a row per recorded alert; any alert type other than
+		/// the two handled aborts the whole export and returns false.
+		/// </summary>
+		public static async Task<bool> ExportAlerts(BrinolorBeaconBase t_Beacon)
+		{
+			try
+			{
+				NumberFormatInfo nfi = new NumberFormatInfo();
+				nfi.NumberDecimalSeparator = SettingsVM.Static.ExportDecimalMark;
+				String df = SettingsVM.Static.ExportDateFormat;
+
+				// The cast assumes the beacon is a BrinolorBeacon_v0_VM; any other type throws and
+				// ends up in the false result.
+				var elIC = ((t_Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).Alerts).GroupBy(q => q.ScriptName);
+				foreach (var elI in elIC)
+				{
+					using (var textWriter = new System.IO.StringWriter())
+					{
+						var csv = new CsvHelper.CsvWriter(textWriter, new CsvConfiguration() { HasExcelSeparator = true, Delimiter = ";", UseExcelLeadingZerosFormatForNumerics = true });
+						var writedHeader = false;
+						foreach (var single in elI)
+						{
+							if (single is TemperatureScriptAlert.CAlert)
+							{
+								var el = (single as TemperatureScriptAlert.CAlert);
+								var tmp = new
+								{
+									Start = el.Start.ToString(df),
+									End = el.End.ToString(df),
+									Max = el.Max.ToString(nfi),
+									Min = el.Min.ToString(nfi),
+									Av = el.Avg.ToString(nfi),
+									Median = el.Median.ToString(nfi)
+								};
+
+								if (!writedHeader)
+								{
+									csv.WriteHeader(tmp.GetType());
+									writedHeader = true;
+								}
+								csv.WriteRecord(tmp);
+							}
+							else if (single is HumidityScriptAlert.CAlert)
+							{
+								var el = (single as HumidityScriptAlert.CAlert);
+								var tmp = new
+								{
+									Start = el.Start.ToString(df),
+									End = el.End.ToString(df),
+									Max = el.Max.ToString(nfi),
+									Min = el.Min.ToString(nfi),
+									Av = el.Avg.ToString(nfi),
+									Median = el.Median.ToString(nfi)
+								};
+
+								if (!writedHeader)
+								{
+									csv.WriteHeader(tmp.GetType());
+									writedHeader = true;
+								}
+								csv.WriteRecord(tmp);
+							}
+							else throw new NotImplementedException(single.GetType().ToString());
+						}
+						await ExportsCommon.SaveFile(t_Beacon, elI.Key + ".csv", textWriter.ToString());
+					}
+				}
+				return true;
+			}
+			catch (Exception exc)
+			{
+				HockeyApp.MetricsManager.TrackEvent("CSVExport_AlertsError",
+					new Dictionary<string, string> { { "Exception", exc.ToStringSafe() } },
+					new Dictionary<string, double>());
+				return false;
+			}
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using Brinolor.Scanner.Models;
+using System;
+using System.Text;
+using Xamarin.Forms;
+
+using  Ta = Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert;
+using  Ha = Brinolor.BeaconsLib.Alerts.HumidityScriptAlert;
+
+namespace Brinolor.Scanner.GUI.Converters.Alerts
+{
+    /// <summary>
+    /// Shows the alert's delta with a translated Above or Below, such as "2.5°C Above".
+    /// </summary>
+    class AlertMinMaxDeltaConverter : IValueConverter
+    {
+      
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+
+            if (value == null)
+                return null;
+
+            object result;
+            try
+            {
+                if ( value is Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert )
+                {
+                    var a =  value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert ;
+                    result = (a.Type == Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert.ThresholdType.Above) ? a.Delta.ToString("0.#") + "°C " + Translation.GetString("Above") : a.Delta.ToString("0.#") + "°C " + Translation.GetString("Below");
+                }
+                else
+                {
+                    var a =  value as  Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert ;
+                    result = (a.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.ThresholdType.Above) ? a.Delta.ToString("0.#") + "% " + Translation.GetString("Above") : a.Delta.ToString("0.#") + "% " + Translation.GetString("Below");
+
+                }
+
+
+            }
+            catch (Exception ex)
+            {
+                result = null;
+            }
+
+
+            return result;
+
+
+        }
+
+        public object ConvertBack (object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
