@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace Brinolor.BeaconsLib
 {
@@ -113,6 +114,18 @@ namespace Brinolor.BeaconsLib
 
             if (this.PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(memberExpression.Member.Name));
+        }
+        /// <summary>
+        /// The same as the expression form, with the property name given by the caller.
+        /// </summary>
+        protected void Set<T>(ref T t_Field, T t_Value, byte[] t_BeaconValue = null, [CallerMemberName] string t_lp_PropertyName = null)
+        {
+            if (t_Value is TimeSpan && ((TimeSpan)(object)t_Field).TotalMilliseconds == ((TimeSpan)(object)t_Value).TotalMilliseconds) return;
+            if (t_Field.Equals(t_Value)) return;
+            t_Field = t_Value;
+            if (SupressNotification) return;
+            mBeacon.AddPendingSetting(new ChangeSettingVM(mModuleID, PropertiesIDs[t_lp_PropertyName], t_BeaconValue, mModuleID == 1 ? "Device" : mBeacon.Sensors.FirstOrDefault(q => q.ID == mModuleID).GetType().Name, t_lp_PropertyName));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(t_lp_PropertyName));
         }
         /// <summary>
         /// уведомление об изменении любой настройки

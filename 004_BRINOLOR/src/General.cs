@@ -10,7 +10,7 @@ namespace Brinolor
 	public static class BytesHelper
 	{
 		/* Count bits in a byte. Thanks to http://cboard.cprogramming.com/c-programming/110102-count-number-bits.html */
-		public static int BitCount( byte value )
+		public static int BitCount( this byte value )
 		{
 			// Parallel bit count: the pairs, then nibbles, then the whole byte. For 0xFF, 0x55 per
 			// pair becomes 0x22, then 0x08 after the nibble sum.

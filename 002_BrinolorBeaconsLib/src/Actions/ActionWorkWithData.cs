@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Common.Lib.Helpers;
-using Common.Lib.ViewModels;
 using Brinolor.BeaconsLib.Beacons;
 using Brinolor.BeaconsLib.NativeInterfaces;
 using Brinolor.BeaconsLib.Sensors;

@@ -1,5 +1,4 @@
 using System;
-using Common.Lib.Helpers;
 using Brinolor.BeaconsLib.NativeInterfaces;
 
 namespace Brinolor.BeaconsLib.Actions

@@ -1,9 +1,7 @@
 using System;
 using Brinolor.BeaconsLib.Actions;
 using Brinolor.BeaconsLib.Models;
-using Brinolor.BeaconsLib.Plugins.EstimoteBeacons;
 using Brinolor.BeaconsLib.Sensors;
-using Brinolor.Common.Core;
 
 namespace Brinolor.BeaconsLib.Beacons
 {

@@ -1,6 +1,4 @@
 using Brinolor.BeaconsLib.Models;
-using Brinolor.BeaconsLib.Plugins.EstimoteBeacons;
-using Brinolor.Common.Core;
 
 namespace Brinolor.BeaconsLib.Models
 {

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.Text;
-using Brinolor.Common.Core;
 
 namespace Brinolor.BeaconsLib.Models
 {

@@ -6,7 +6,6 @@ using Serilog;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Brinolor.Common.Core;
 
 namespace Brinolor.BeaconsLib.Sensors.BPW34S
 {

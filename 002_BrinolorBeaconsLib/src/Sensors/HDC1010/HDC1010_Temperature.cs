@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0;
 using System;
 using System.Collections.Generic;
 using System.Linq;
