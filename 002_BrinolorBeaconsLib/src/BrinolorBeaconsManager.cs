@@ -55,8 +55,9 @@ namespace Brinolor.BeaconsLib
                                 var n_Beacon = n_Item as BrinolorBeacon_v0;
                                 var n_State = BleManager.GetDeviceConnectionState(n_Beacon.MacAddress);
                                 // A beacon with no work left but still connected or connecting is
-                                // disconnected, unless a disconnect is already underway.
-                                if (n_Beacon.ConnectionStack.IsEmpty)
+                                // disconnected, unless a disconnect is already underway or its last
+                                // job was a Connect, which keeps the link.
+                                if (n_Beacon.ConnectionStack.IsEmpty && !(n_Beacon.ConnectionStack.LastOrDefault() is Actions.Connect))
                                 {
                                     if (n_State == BLEConnectionStack.STATE_CONNECTED || n_State == BLEConnectionStack.STATE_CONNECTING)
                                     {
@@ -225,10 +226,13 @@ namespace Brinolor.BeaconsLib
                             try
                             {
                                 n_Beacon = task.Result;
-                                // A factory that returns null leaves the address in Scanned, so
-                                // that device is not tried again until ClearBeacons.
+                                // A beacon the factory does not know yet (the catalogue may still be
+                                // loading) is tried again on its next advert.
                                 if (n_Beacon == null)
+                                {
+                                    lock (ScannedLock) Scanned.Remove(t_lp_Address);
                                     return;
+                                }
 
                                 n_Beacon.RSSI = t_n_RSSI;
                                 n_Beacon.DiscoveryTime = DateTime.UtcNow;
@@ -242,6 +246,7 @@ namespace Brinolor.BeaconsLib
                             }
                             catch (Exception e)
                             {
+                                lock (ScannedLock) Scanned.Remove(t_lp_Address);
                                 Serilog.Log.Fatal(e, "OnDeviceScanned t.ContinueWith");
                             }
                         });

@@ -37,7 +37,7 @@ namespace Brinolor.BeaconsLib.Actions
         {
             return "Download : " + (DeviceAction != en_DeviceActions.RecivingData
                             ? DeviceAction.ToString()
-                            : mPercent + "% ( " + mBytesReceived + " / " + mBytesToReceive + " ) " +
+                            : mPercent * 100 + "% ( " + mBytesReceived + " / " + mBytesToReceive + " ) " +
                               mReceivingSpeed.ToString("#.##") + " kB/s");
         }
 

@@ -175,7 +175,9 @@ namespace Brinolor.BeaconsLib.Beacons
             // The beacon's own advertisement fields start at byte 7; the byte after them is the
             // SensorsON mask, and sensor data follows that.
             var t_n_Offset = UpdateBeaconAdv(t_ScanRecord, 7);
-            ((CBeaconSetting)BeaconSetting).SensorsON = t_ScanRecord[t_n_Offset];
+            // A mask change the user made and has not applied yet is not overwritten by the advert.
+            if (!System.Linq.Enumerable.Any(PendingSettings, q => q.ModuleID == 1 && q.PropertyID == 0))
+                ((CBeaconSetting)BeaconSetting).SensorsON = t_ScanRecord[t_n_Offset];
             UpdateSensorsAdv(t_ScanRecord, ++t_n_Offset);
         }
 
