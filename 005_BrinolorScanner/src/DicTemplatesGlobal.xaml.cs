@@ -5,11 +5,9 @@ using Brinolor.Common.GUI;
 using Brinolor.Common.GUI.Controls;
 using Brinolor.Scanner.GUI.Converters;
 using Brinolor.Scanner.GUI.Themes;
-using Brinolor.Scanner.Logic.Implementations;
 
 namespace Brinolor.Scanner
 {
-    [XamlFilePath("DicGlobal.xaml")]
     public partial class DicGlobal : ResourceDictionary
     {
 

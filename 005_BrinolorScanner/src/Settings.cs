@@ -32,7 +32,7 @@ namespace Brinolor.Scanner
 
         static readonly string ScannerPage_tbSearchBox_TextDefault = string.Empty;
         static readonly float BatteryLvlAlertDefault               = 20;
-        static readonly int ScanningTimeDefault                    = 3;
+        static readonly int ScanningTimeDefault                    = 10;
         #endregion
 
 

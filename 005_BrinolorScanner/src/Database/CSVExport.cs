@@ -1,15 +1,10 @@
 using Serilog;
 using Brinolor.BeaconsLib;
 using Brinolor.BeaconsLib.Alerts;
-using Brinolor.BeaconsLib.Events.Alerts;
 using Brinolor.BeaconsLib.Sensors;
-using Brinolor.BeaconsLib.Sensors.Accelerometer;
 using Brinolor.BeaconsLib.Sensors.BPW34S;
 using Brinolor.BeaconsLib.Sensors.HDC1010;
 using Brinolor.BeaconsLib.Sensors.SHT20;
-using Brinolor.Common.Alerts;
-using Brinolor.Common.Extensions;
-using Brinolor.Scanner.Models.Alerts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,8 +15,6 @@ using System.Resources;
 using PCLStorage;
 using CsvHelper;
 using CsvHelper.Configuration;
-using Brinolor.Scanner.Models.Common;
-using Brinolor.Scanner.Models.Bluetooth;
 
 namespace Brinolor.Scanner.Database
 {
@@ -43,13 +36,13 @@ namespace Brinolor.Scanner.Database
 
 				foreach (var sensor in t_Beacon.Sensors)
 				{
-					if (sensor.Type == BeaconsLib.Sensors.en_SensorsTypes.Unknown) continue;
 
 					using (var textWriter = new System.IO.StringWriter())
 					{
-						// HasExcelSeparator emits a "sep=;" first line so Excel picks the
-						// delimiter regardless of locale.
-						var csv = new CsvHelper.CsvWriter(textWriter, new CsvConfiguration() { HasExcelSeparator = true, Delimiter = ";", UseExcelLeadingZerosFormatForNumerics = true });
+						// A "sep=;" first line makes Excel pick the delimiter regardless of
+						// locale.
+						textWriter.Write("sep=;\r\n");
+						var csv = new CsvHelper.CsvWriter(textWriter, new CsvConfiguration(CultureInfo.InvariantCulture) { Delimiter = ";" });
 						var writedHeader = false;
 						if (sensor.Readings != null)
 							foreach (var single in sensor.Readings)
@@ -68,14 +61,17 @@ namespace Brinolor.Scanner.Database
 									if (!writedHeader)
 									{
 										csv.WriteHeader(tmp.GetType());
+										csv.NextRecord();
 										writedHeader = true;
 									}
 									csv.WriteRecord(tmp);
+									csv.NextRecord();
 								}
 								else throw new NotImplementedException(single.GetType().ToString());
 							}
 						// An existing file of the same name is replaced, so each export overwrites
 						// the previous one for that sensor.
+						csv.Flush();
 						await ExportsCommon.SaveFile(t_Beacon, sensor.Type + ".csv", textWriter.ToString());
 					}
 				}
@@ -109,7 +105,8 @@ namespace Brinolor.Scanner.Database
 				{
 					using (var textWriter = new System.IO.StringWriter())
 					{
-						var csv = new CsvHelper.CsvWriter(textWriter, new CsvConfiguration() { HasExcelSeparator = true, Delimiter = ";", UseExcelLeadingZerosFormatForNumerics = true });
+						textWriter.Write("sep=;\r\n");
+						var csv = new CsvHelper.CsvWriter(textWriter, new CsvConfiguration(CultureInfo.InvariantCulture) { Delimiter = ";" });
 						var writedHeader = false;
 						foreach (var single in elI)
 						{
@@ -129,9 +126,11 @@ namespace Brinolor.Scanner.Database
 								if (!writedHeader)
 								{
 									csv.WriteHeader(tmp.GetType());
+									csv.NextRecord();
 									writedHeader = true;
 								}
 								csv.WriteRecord(tmp);
+								csv.NextRecord();
 							}
 							else if (single is HumidityScriptAlert.CAlert)
 							{
@@ -149,12 +148,15 @@ namespace Brinolor.Scanner.Database
 								if (!writedHeader)
 								{
 									csv.WriteHeader(tmp.GetType());
+									csv.NextRecord();
 									writedHeader = true;
 								}
 								csv.WriteRecord(tmp);
+								csv.NextRecord();
 							}
 							else throw new NotImplementedException(single.GetType().ToString());
 						}
+						csv.Flush();
 						await ExportsCommon.SaveFile(t_Beacon, elI.Key + ".csv", textWriter.ToString());
 					}
 				}

@@ -44,7 +44,7 @@ namespace Brinolor.Scanner.Database
                 Tag = t_Sensor,
                 CanTrackerInterpolatePoints = true,
                 SelectionMode = SelectionMode.Single,
-                Smooth = true, //Needs to be smooth otherwise points are skipped
+                InterpolationAlgorithm = InterpolationAlgorithms.CanonicalSpline, //Needs to be smooth otherwise points are skipped
                 LimitHi = double.MaxValue,
                 LimitLo = double.MinValue,
                 MarkerType = MarkerType.None,
@@ -62,13 +62,13 @@ namespace Brinolor.Scanner.Database
                     l_ToReturn.Color = l_TemperatureColorOxy;
                     break;
 
-                case en_SensorsTypes.MagnetometerDegreesFlatSteps:
-                    l_ToReturn.Smooth = false;
+                case en_SensorsTypes.MagneticField:
+                    l_ToReturn.InterpolationAlgorithm = null;
                     break;
-                case en_SensorsTypes.AccelerometerMagnitude:
-                    l_ToReturn.Smooth = false;
+                case en_SensorsTypes.Acceleromet:
+                    l_ToReturn.InterpolationAlgorithm = null;
                     break;
-                case en_SensorsTypes.Light:
+                case en_SensorsTypes.Lux:
                     l_ToReturn.Color = l_LuxColorOxy;
                     break;
                 default:
@@ -206,7 +206,7 @@ namespace Brinolor.Scanner.Database
                     l_Axis.ExtraGridlineStyle = LineStyle.Solid;
                     l_Axis.ExtraGridlineThickness = 1;
                     break;
-                case en_SensorsTypes.Light:
+                case en_SensorsTypes.Lux:
                     l_Axis.Unit = "lx";
                     l_Axis.Title = "L";
                     //Enable extra gridline
@@ -214,7 +214,7 @@ namespace Brinolor.Scanner.Database
                     l_Axis.ExtraGridlineStyle = LineStyle.Solid;
                     l_Axis.ExtraGridlineThickness = 1;
                     break;
-                case en_SensorsTypes.AccelerometerMagnitude:
+                case en_SensorsTypes.Acceleromet:
                     l_Axis.Unit = "x";
                     l_Axis.Title = "";
                     //Enable extra gridline

@@ -11,7 +11,6 @@ using Brinolor.BeaconsLib;
 using Xamarin.Forms;
 using XLabs;
 using XLabs.Forms;
-using XLabs.Ioc;
 using Brinolor.Com.Beaconslib;
 using System.Diagnostics;
 using Plugin.Geolocator;
@@ -184,7 +183,7 @@ namespace Brinolor.Scanner.Droid
 					alert.SetMessage(Translation.GetString("dlg_PermissionsNotGranted_Msg"));
 					alert.SetPositiveButton(Translation.GetString("dlg_PermissionsNotGranted_Ok"), (senderAlert, args) =>
 					{
-						((Xamarin.Forms.Forms.Context as Android.App.Activity).FinishAffinity());
+						(Xamarin.Forms.Forms.Context as Android.App.Activity).FinishAffinity();
 						// FinishAffinity only closes the activity stack. Killing the process also
 						// ends the beacon manager and the background work that OnCreate started.
 						Android.OS.Process.KillProcess(Android.OS.Process.MyPid());

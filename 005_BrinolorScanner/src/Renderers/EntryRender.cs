@@ -2,6 +2,8 @@ using Android.Views.InputMethods;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Entry), typeof(Renderers.EntryRender))]
+
 namespace Renderers
 {
     public class EntryRender : EntryRenderer

@@ -13,6 +13,8 @@ using Xamarin.Forms.Platform.Android.FastRenderers;
 using Xamarin.Forms.Internals;
 using Renderers;
 
+[assembly: ExportRenderer(typeof(DLToolkit.Forms.Controls.FlowListViewInternalCell), typeof(Renderers.FlowListViewInternalCellRenderer))]
+
 namespace Renderers
 {
     public class FlowListViewInternalCellRenderer : ViewCellRenderer

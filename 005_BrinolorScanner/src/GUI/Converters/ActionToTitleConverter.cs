@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Xamarin.Forms;
 
-using Brinolor.BeaconsLib.Middlewares;
 
 using Brinolor.BeaconsLib.Actions;
 

@@ -1,5 +1,4 @@
 using Humanizer;
-using Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0;
 using Brinolor.BeaconsLib.Sensors;
 using Brinolor.BeaconsLib;
 using System;

@@ -1,4 +1,3 @@
-using Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0;
 using System;
 using Xamarin.Forms;
 

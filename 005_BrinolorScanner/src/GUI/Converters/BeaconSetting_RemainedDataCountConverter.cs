@@ -1,5 +1,5 @@
 using Humanizer;
-using Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0;
+using static Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0;
 using Brinolor.Common.GUI.Converters;
 using System;
 using Xamarin.Forms;

@@ -1,11 +1,9 @@
-using Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0;
 using Brinolor.BeaconsLib.Models.ViewModels;
 using System;
 using System.Linq;
 using Xamarin.Forms;
 using Brinolor.BeaconsLib;
 using Brinolor.BeaconsLib.Actions;
-using Brinolor.Common.DebugTracer;
 using Brinolor.Scanner.Models;
 
 namespace Brinolor.Scanner.GUI.Converters

@@ -24,5 +24,10 @@ namespace Brinolor.Scanner.GUI.Converters
 
 
         }
+
+        public object[] ConvertBack (object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -19,17 +19,17 @@ namespace Brinolor.Scanner.GUI.Converters
             var sensor = (SensorBaseVM)value;
             switch (sensor.Type)
             {
-                case en_SensorsTypes.ADT7420_Humidity:
+                case en_SensorsTypes.Humidity:
                     return "Humidity.png";
-                case en_SensorsTypes.ADT7420_Temperature:
+                case en_SensorsTypes.Temperature:
                     return "Temperature.png";
-                case en_SensorsTypes.BMA280:
+                case en_SensorsTypes.Acceleromet:
                     return "Accelerometer.png";
-                case en_SensorsTypes.LTR329:
+                case en_SensorsTypes.Lux:
                     return "Light.png";
-                case en_SensorsTypes.MAG3110:
+                case en_SensorsTypes.MagneticField:
                     return "Magnetic.png";
-                case en_SensorsTypes.THP_BMP280:
+                case en_SensorsTypes.Pressure:
                     return "Pressure.png";
 
                 default:

@@ -2,7 +2,6 @@ using FFImageLoading.Forms;
 using OxyPlot.Xamarin.Forms;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using Brinolor.Common.Models.Results;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

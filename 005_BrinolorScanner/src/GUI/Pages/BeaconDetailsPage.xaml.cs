@@ -1,8 +1,6 @@
 using Plugin.Badge.Abstractions;
 using Brinolor.BeaconsLib;
 using Brinolor.BeaconsLib.Models;
-using Brinolor.BeaconsLib.Models.Configurations;
-using Brinolor.BeaconsLib.Models.SensorData;
 using Brinolor.BeaconsLib.Models.ViewModels;
 using Brinolor.Scanner.Models.Pages;
 using XLabs.Forms.Controls;

@@ -1,9 +1,7 @@
 using Brinolor.Common;
-using Brinolor.Common.Models;
 using Brinolor.BeaconsLib;
 using Brinolor.Scanner.Database;
 using Brinolor.Scanner.Models.Pages;
-using Brinolor.Scanner.Models.ViewModels;
 using Rg.Plugins.Popup.Extensions;
 using SlideOverKit;
 using System;

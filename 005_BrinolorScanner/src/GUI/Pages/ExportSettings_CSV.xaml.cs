@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
-using Brinolor.Scanner.GUI.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

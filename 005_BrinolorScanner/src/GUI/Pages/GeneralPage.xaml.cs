@@ -1,16 +1,13 @@
 using Brinolor.BeaconsLib;
-using Brinolor.BeaconsLib.Errors;
 using Brinolor.BeaconsLib.Models.ViewModels;
 using Brinolor.BeaconsLib.Sensors;
-using Brinolor.BeaconsLib.Beacons.Commands;
-using Brinolor.BeaconsLib.Interfaces;
 using Brinolor.Scanner.Models.Pages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0;
+using static Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0;
 
 namespace Brinolor.Scanner.GUI.Pages
 {
@@ -47,11 +44,11 @@ namespace Brinolor.Scanner.GUI.Pages
             BindingContext = VM = t_VM;
 
             // Notifications stay suppressed while the list is cleared and refilled, then switched
-            // back on. DATETIME sensors are left out of the list, so they get no switch on this
+            // back on. Sensor ID 2, always on, is left out of the list, so it gets no switch on this
             // page.
             VM.AvaiableSensors.SupressNotification = true;
             VM.AvaiableSensors.Clear();
-            VM.AvaiableSensors.AddRange(VM.Beacon.Sensors.Where(q => q.Type != en_SensorsTypes.DATETIME));
+            VM.AvaiableSensors.AddRange(VM.Beacon.Sensors.Where(q => q.ID != 2));
             VM.AvaiableSensors.SupressNotification = false;
 
             BlockNotify = false;

@@ -1,8 +1,6 @@
 using Brinolor.BeaconsLib;
 using Brinolor.BeaconsLib.Models.ViewModels;
-using Brinolor.Common.Services;
 using Brinolor.Common.GUI.Controls;
-using Brinolor.Scanner.GUI.Controls;
 using Brinolor.Scanner.GUI.Converters;
 using Brinolor.Scanner.Models.Pages;
 using SlideOverKit;

@@ -1,5 +1,4 @@
 using Brinolor.BeaconsLib.Sensors;
-using XLabs.Collections;
 
 namespace Brinolor.Scanner.Models.Pages
 {

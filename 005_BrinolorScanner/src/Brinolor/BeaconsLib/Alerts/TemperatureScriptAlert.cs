@@ -66,7 +66,7 @@ namespace Brinolor.BeaconsLib.Alerts
                 foreach (var lp_Reading in lp_Sensor.Readings)
                 {
 
-                    if (lp_Sensor.Type != en_SensorsTypes.Temperatur)
+                    if (lp_Sensor.Type != en_SensorsTypes.Temperature)
                         continue;
 
 

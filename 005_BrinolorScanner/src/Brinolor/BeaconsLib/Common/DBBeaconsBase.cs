@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Brinolor.BeaconsLib;
 using Brinolor.BeaconsLib.Models.ViewModels;
-using Brinolor.Common.Interfaces;
 using System.Linq;
 using Serilog;
 using Brinolor.BeaconsLib.Sensors;
@@ -46,7 +45,7 @@ namespace Brinolor.BeaconsLib.Common {
 
             // Only v0 beacons are built. Any other version throws, is caught below, and yields
             // null.
-            if(Model.BeaconVersion == en_BeaconsVersions.v0) {
+            if(Model.BeaconVersion == en_BeaconsVersions.Version0) {
                 return new BrinolorBeacon_v0_VM(t_lp_Address , sensors.Where(q => q != null).ToArray() , t_Manager) {
                     Name = Model.Name ,
 
@@ -69,12 +68,12 @@ namespace Brinolor.BeaconsLib.Common {
         /// The sensor id argument is not read here. Each sensor gets a new default setting object.
         /// </summary>
         private async Task<SensorBaseVM> GetSensor(en_BeaconsSensors t_lp_SensorType , string t_lp_SensorId , byte t_Id) {
-            if(t_lp_SensorType == en_BeaconsSensors.Nothing) return null;
+            if(t_lp_SensorType == en_BeaconsSensors.None) return null;
 
             switch(t_lp_SensorType) {
                 case en_BeaconsSensors.HDC1010_Temperature: return new HDC1010_Temperature(t_Id , new HDC1010_Temperature_CDBSetting());
                 case en_BeaconsSensors.HDC1010_Humidity: return new HDC1010_Humidity(t_Id , new HDC1010_Humidity_CDBSetting());
-                case en_BeaconsSensors.BPW34S_PhotoDiode: return new BPW34S_Photodiode(t_Id , new BPW34S_Photodiode.CSetting());
+                case en_BeaconsSensors.BPW34S_Photodiode: return new BPW34S_Photodiode(t_Id , new BPW34S_Photodiode.CSetting());
                 case en_BeaconsSensors.LIS2DH_Accelleromet: return new LIS2DH_Accelleromet(t_Id , new LIS2DH_Accelleromet.CSetting());
                 case en_BeaconsSensors.LPS22HB_Pressure: return new LPS22HB_Pressure(t_Id , new LPS22HB_Pressure.CSetting());
                 case en_BeaconsSensors.SL353_MagneticField: return new SL353_MagneticField(t_Id , new SL353_MagneticField.CSetting());

@@ -1,7 +1,7 @@
 using Brinolor.Scanner.Models;
 using System;
 using Xamarin.Forms;
-using Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert;
+using static Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert;
 
 using  Ta = Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert;
 using  Ha = Brinolor.BeaconsLib.Alerts.HumidityScriptAlert;
@@ -27,12 +27,12 @@ namespace Brinolor.Scanner.GUI.Converters.Alerts
                 if (value is Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert)
                 {
                     var a = value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert;
-                    result = (a.Type == CAlert.ThresholdType.Above) ? a.Max.ToString("0.#") + "°C" : a.Min.ToString("0.#") + "°C";
+                    result = (a.Type == CAlert.en_Type.Over) ? a.Max.ToString("0.#") + "°C" : a.Min.ToString("0.#") + "°C";
                 }
                 else
                 {
                     var a = value as Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert;
-                    result = (a.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.ThresholdType.Above) ? a.Max.ToString("0.#") + "%" : a.Min.ToString("0.#") + "%";
+                    result = (a.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.en_Type.Over) ? a.Max.ToString("0.#") + "%" : a.Min.ToString("0.#") + "%";
 
                 }
 

@@ -27,12 +27,12 @@ namespace Brinolor.Scanner.GUI.Converters.Alerts
                 if ( value is Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert )
                 {
                     var a =  value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert ;
-                    result = (a.Type == Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert.ThresholdType.Above) ? a.Delta.ToString("0.#") + "°C " + Translation.GetString("Above") : a.Delta.ToString("0.#") + "°C " + Translation.GetString("Below");
+                    result = (a.Type == Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert.en_Type.Over) ? a.Delta.ToString("0.#") + "°C " + Translation.GetString("Above") : a.Delta.ToString("0.#") + "°C " + Translation.GetString("Below");
                 }
                 else
                 {
                     var a =  value as  Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert ;
-                    result = (a.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.ThresholdType.Above) ? a.Delta.ToString("0.#") + "% " + Translation.GetString("Above") : a.Delta.ToString("0.#") + "% " + Translation.GetString("Below");
+                    result = (a.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.en_Type.Over) ? a.Delta.ToString("0.#") + "% " + Translation.GetString("Above") : a.Delta.ToString("0.#") + "% " + Translation.GetString("Below");
 
                 }
 

@@ -19,13 +19,13 @@ namespace Brinolor.Scanner.GUI.Converters.Alerts
 
             if (value is Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert)
             {
-                return (value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert).Type == Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert.ThresholdType.Above
+                return (value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert).Type == Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert.en_Type.Over
                     ? Color.FromHex("#FF4D32")
                     : Color.FromHex("#256CB4");
             }
             else
             {
-                return (value as Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert).Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.ThresholdType.Above
+                return (value as Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert).Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.en_Type.Over
                     ? Color.FromHex("#FF4D32")
                     : Color.FromHex("#256CB4");
 

@@ -1,8 +1,6 @@
 using System;
 using Brinolor.BeaconsLib.Alerts;
-using Brinolor.BeaconsLib.Extensions;
 using Brinolor.BeaconsLib.Models.ViewModels;
-using Brinolor.Resources;
 using Xamarin.Forms;
 
 namespace Brinolor.Scanner.GUI.DataTemplates.Alerts

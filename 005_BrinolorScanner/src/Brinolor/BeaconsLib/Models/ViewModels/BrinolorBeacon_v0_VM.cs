@@ -195,18 +195,18 @@ namespace Brinolor.BeaconsLib.Models.ViewModels
         private ObservableCollectionEx<BeaconsLib.Sensors.SensorBaseVM> mSensorsOn = new ObservableCollectionEx<BeaconsLib.Sensors.SensorBaseVM>();
 
         /// <summary>
-        /// All sensors except the SpreadJudgement type; a new array is built on every read.
+        /// All sensors except the Warning type; a new array is built on every read.
         /// </summary>
-        public SensorBaseVM[] SensorsWW { get { return Sensors.Where(q => q.Type != en_SensorsTypes.SpreadJudgement).ToArray(); } }
+        public SensorBaseVM[] SensorsWW { get { return Sensors.Where(q => q.Type != en_SensorsTypes.Warning).ToArray(); } }
 
 
         /// <summary>
-        /// Rebuilds SensorsOn from the sensors reported on, always excluding SpreadJudgement. For
+        /// Rebuilds SensorsOn from the sensors reported on, always excluding Warning. For
         /// example, if sensors 1 and 3 are on, the list becomes [1, 3].
         /// </summary>
         public void RecreateSensorsOn()
         {
-            var ons = Sensors.Where(q => IsSensorOn((int)q.ID) && q.Type != en_SensorsTypes.SpreadJudgement).ToArray();
+            var ons = Sensors.Where(q => IsSensorOn((int)q.ID) && q.Type != en_SensorsTypes.Warning).ToArray();
             // Set comparison ignores order and duplicates. If the same sensors are already
             // present, nothing is rebuilt or raised, which avoids redundant UI refreshes on every
             // advertisement.
