@@ -12,7 +12,7 @@ namespace Brinolor.Tests
 		[Fact]
 		public void Start_ShowsTheScannerListingExactlyTheCataloguedBeacons_ByRssi()
 		{
-			var output = HostRun.Run( "wait 15\nshow\nquit\n" );
+			var output = HostRun.Run( "await 1B:02\nwait 2\nshow\nquit\n" );
 			var screen = output.Substring( output.LastIndexOf( "lvBeacons" ) );
 
 			var north = screen.IndexOf( "C4:4F:33:0A:1B:01" );
@@ -28,7 +28,7 @@ namespace Brinolor.Tests
 		public void Start_WithPermissionsDenied_ShowsTheDialogAndEndsOnOk()
 		{
 			// The script waits a minute after OK: only an app that ends itself is done within 45 s.
-			var output = HostRun.Run( "wait 5\ntap OK\nwait 60\n",
+			var output = HostRun.Run( "await Permissions needed\ntap OK\nwait 60\n",
 				new Dictionary<string, string> { { "BRINOLOR_DENY_PERMISSIONS", "1" } }, 45 );
 
 			Assert.Contains( "Permissions needed", output );

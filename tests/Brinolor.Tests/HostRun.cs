@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 
 namespace Brinolor.Tests
 {
@@ -11,12 +12,13 @@ namespace Brinolor.Tests
 	/// </summary>
 	public static class HostRun
 	{
-		public static string Run( string script, IDictionary<string, string> env = null, int timeoutSeconds = 120 )
+		/// <param name="dataFolder">Kept after the run (for a restart with it); null = a fresh one, deleted after.</param>
+		public static string Run( string script, IDictionary<string, string> env = null, int timeoutSeconds = 120, string dataFolder = null )
 		{
 			var root = RepoRoot();
 			var configuration = new DirectoryInfo( Path.TrimEndingDirectorySeparator( AppContext.BaseDirectory ) ).Parent.Name;
 			var host = Path.Combine( root, "stubs", "AndroidHost", "bin", configuration, "net10.0", "AndroidHost.dll" );
-			var data = Path.Combine( Path.GetTempPath(), "brinolor-" + Guid.NewGuid().ToString( "N" ) );
+			var data = dataFolder ?? Path.Combine( Path.GetTempPath(), "brinolor-" + Guid.NewGuid().ToString( "N" ) );
 			Directory.CreateDirectory( data );
 
 			var info = new ProcessStartInfo( "dotnet", "\"" + host + "\"" )
@@ -35,24 +37,44 @@ namespace Brinolor.Tests
 			try
 			{
 				using var process = Process.Start( info );
-				var output = process.StandardOutput.ReadToEndAsync();
+				var output = new StringBuilder();
+				process.OutputDataReceived += ( s, e ) => { lock( output ) output.AppendLine( e.Data ); };
+				process.BeginOutputReadLine();
 				var errors = process.StandardError.ReadToEndAsync();
-				process.StandardInput.Write( script );
+				var deadline = DateTime.Now.AddSeconds( timeoutSeconds );
+				// "await <text>" holds the script back until the screen has shown the text (or the run times out).
+				foreach( var line in script.Split( '\n' ) )
+				{
+					if( line.Length == 0 )
+						continue;
+					if( !line.StartsWith( "await " ) )
+						process.StandardInput.WriteLine( line );
+					else
+						while( !Printed( output ).Contains( line.Substring( 6 ) ) && DateTime.Now < deadline && !process.HasExited )
+							System.Threading.Thread.Sleep( 200 );
+				}
 				process.StandardInput.Close();
-				if( !process.WaitForExit( timeoutSeconds * 1000 ) )
+				if( !process.WaitForExit( (int)Math.Max( 0, ( deadline - DateTime.Now ).TotalMilliseconds ) ) )
 				{
 					process.Kill( true );
-					throw new TimeoutException( "host still running after " + timeoutSeconds + " s:\n" + output.Result );
+					throw new TimeoutException( "host still running after " + timeoutSeconds + " s:\n" + Printed( output ) );
 				}
-				return output.Result;
+				process.WaitForExit();
+				return Printed( output );
 			}
 			finally
 			{
-				Directory.Delete( data, true );
+				if( dataFolder == null )
+					Directory.Delete( data, true );
 			}
 		}
 
-		private static string RepoRoot()
+		static string Printed( StringBuilder output )
+		{
+			lock( output ) return output.ToString();
+		}
+
+		internal static string RepoRoot()
 		{
 			var dir = new DirectoryInfo( AppContext.BaseDirectory );
 			while( !File.Exists( Path.Combine( dir.FullName, "Brinolor.sln" ) ) )
