@@ -37,17 +37,22 @@ namespace Brinolor.Com.Beaconslib
 		readonly Thread mWorker;
 		System.Threading.Timer mScanTimer;
 
+		DateTime mLoaded;
+
 		BLEManagerCore(List<Beacon> t_Beacons)
 		{
 			mBeacons = t_Beacons;
+			mLoaded = File.GetLastWriteTimeUtc(FindData("BRINOLOR_BEACONS", "beacons.json"));
 			mWorker = new Thread(() => { foreach (var a in mQueue.GetConsumingEnumerable()) a(); }) { IsBackground = true, Name = "BLE callbacks" };
 			mWorker.Start();
 		}
 
 		public static IBLEManager Create(Android.Content.Context t_Context)
 		{
-			return new BLEManagerCore(JsonConvert.DeserializeObject<List<Beacon>>(File.ReadAllText(FindData("BRINOLOR_BEACONS", "beacons.json"))));
+			return new BLEManagerCore(Load());
 		}
+
+		static List<Beacon> Load() => JsonConvert.DeserializeObject<List<Beacon>>(File.ReadAllText(FindData("BRINOLOR_BEACONS", "beacons.json")));
 
 		/// <summary>The file the variable names, else stubs/data/name under the current folder or a folder above the executable.</summary>
 		static string FindData(string t_lp_Variable, string t_lp_Name)
@@ -100,11 +105,21 @@ namespace Brinolor.Com.Beaconslib
 		public int StartScanning()
 		{
 			lock (mBeacons)
+			{
+				// A scan hears the beacons as the file now has them, when it was changed (RSSI and advert).
+				var changed = File.GetLastWriteTimeUtc(FindData("BRINOLOR_BEACONS", "beacons.json"));
+				if (mScanTimer == null && changed != mLoaded)
+				{
+					mLoaded = changed;
+					foreach (var n in Load())
+						if (Find(n.Address) is Beacon b) { b.Rssi = n.Rssi; b.Advert = n.Advert; }
+				}
 				mScanTimer ??= new System.Threading.Timer(_ =>
 				{
 					foreach (var b in mBeacons)
 						Post(() => Each(c => c.OnDeviceScanned(b.Address, b.Rssi, Hex(b.Advert))));
 				}, null, 0, 1000);
+			}
 			return 0;
 		}
 

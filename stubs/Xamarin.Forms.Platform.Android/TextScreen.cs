@@ -233,9 +233,13 @@ namespace Xamarin.Forms.Platform.Android
 			picker.SelectedIndex = index;
 		}
 
-		static void Toggle(string name)
+		/// <summary>toggle name [n]: the n-th element of that name (0 = first; list rows repeat their names).</summary>
+		static void Toggle(string rest)
 		{
-			var element = FindNamed<Element>(name);
+			var (name, arg) = Split(rest);
+			int.TryParse(arg, NumberStyles.Integer, CultureInfo.InvariantCulture, out var nth);
+			var element = Take().Targets.Where(t => t.Name == name).Select(t => t.Element).ElementAtOrDefault(nth);
+			if (element == null) Say("no such element: " + rest);
 			switch (element)
 			{
 				case null: return;
@@ -470,16 +474,41 @@ namespace Xamarin.Forms.Platform.Android
 						target.Name = name = name ?? AutoName("picker");
 						sink.Add(name + ": " + (selected ?? "(none)"));
 						break;
+					case ActivityIndicator spinner:
+						if (spinner.IsRunning) sink.Add("(spinner)");
+						break;
 					case Image image:
 						if (HasTap(image)) sink.Add("[img " + (name != null ? name + ": " : "") + ImageName(image.Source) + "]");
 						target.Text = ImageName(image.Source);
 						break;
 					default:
+						// Custom-drawn views: a bar's Progress (0..1, shown once started) and a shape's fill Color.
+						if (element.GetType().GetProperty("Progress")?.GetValue(element) is double progress && progress > 0)
+							sink.Add("progress " + (progress * 100).ToString("0", CultureInfo.InvariantCulture) + " %");
+						else if (element.GetType().Name == "ShapeView" && element.GetType().GetProperty("Color")?.GetValue(element) is Color color)
+							sink.Add("marker " + color.ToHex());
 						DescribePlot(element, name, sink);
 						break;
 				}
 				Targets.Add(target);
 				if (recurse) Children(element, sink);
+			}
+
+			static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, List<Cell>> rowCells = new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, List<Cell>>();
+
+			/// <summary>A recycling list keeps one cell per row and rebinds it to the row's item, as the Android renderer does (TemplatedItems makes a new cell on each read).</summary>
+			static Cell RowCell(ListView list, TemplatedItemsList<ItemsView<Cell>, Cell> items, int index)
+			{
+				if ((list.CachingStrategy & ListViewCachingStrategy.RecycleElement) == 0 || list.IsGroupingEnabled || list.ItemsSource == null) return items[index];
+				var cells = rowCells.GetOrCreateValue(list);
+				var item = list.ItemsSource.Cast<object>().ElementAtOrDefault(index);
+				if (index >= cells.Count)
+				{
+					cells.Add(items[index]);
+					return cells[index];
+				}
+				if (!ReferenceEquals(cells[index].BindingContext, item)) cells[index].BindingContext = item;
+				return cells[index];
 			}
 
 			void DescribeList(ListView list, string name, List<string> sink)
@@ -488,12 +517,13 @@ namespace Xamarin.Forms.Platform.Android
 				sink.Add("list " + name + " (" + items.Count + " rows" + (list.IsRefreshing ? ", refreshing" : "") + "):");
 				for (var i = 0; i < items.Count; i++)
 				{
-					var cell = items[i];
+					var cell = RowCell(list, items, i);
 					var parts = new List<string>();
 					switch (cell)
 					{
 						case ViewCell viewCell when viewCell.View != null:
 							Walk(viewCell.View, parts);
+							parts.Add(Colours(viewCell.View));
 							break;
 						case TextCell textCell:
 							parts.Add(textCell.Text);
@@ -504,6 +534,19 @@ namespace Xamarin.Forms.Platform.Android
 					sink.Add("  " + i + ": " + string.Join(" | ", parts.Where(p => !string.IsNullOrEmpty(p))));
 				}
 			}
+
+			/// <summary>A row's label colours other than the theme's text colour, e.g. "(#FFFF4D32)" for a marked row; else null.</summary>
+			static string Colours(Element row)
+			{
+				object theme = null;
+				Application.Current?.Resources.TryGetValue("TextColor", out theme);
+				var colours = Below(row).OfType<Label>().Where(l => l.IsVisible && l.TextColor != Color.Default && !l.TextColor.Equals(theme))
+					.Select(l => l.TextColor.ToHex()).Distinct().ToList();
+				return colours.Count > 0 ? "(" + string.Join(" ", colours) + ")" : null;
+			}
+
+			static IEnumerable<Element> Below(Element element) =>
+				((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Below(c)));
 
 			static void DescribePlot(Element element, string name, List<string> sink)
 			{
@@ -526,7 +569,12 @@ namespace Xamarin.Forms.Platform.Android
 					}
 					sink.Add("  annotation " + annotation.GetType().Name + " \"" + text + "\" " + string.Join(" ", values));
 				}
+				foreach (var axis in model.Axes.Where(q => double.IsFinite(q.ActualMinimum) && double.IsFinite(q.ActualMaximum)))
+					sink.Add("  axis " + axis.Position + ": " + AxisText(axis, axis.ActualMinimum) + " .. " + AxisText(axis, axis.ActualMaximum));
 			}
+
+			static string AxisText(OxyPlot.Axes.Axis axis, double value) => axis is OxyPlot.Axes.DateTimeAxis
+				? OxyPlot.Axes.DateTimeAxis.ToDateTime(value).ToString("HH:mm", CultureInfo.InvariantCulture) : value.ToString("0.##", CultureInfo.InvariantCulture);
 
 			static int PointCount(OxyPlot.Series.Series series)
 			{

@@ -25,8 +25,7 @@ namespace Brinolor.Scanner.GUI.Converters
                 return Translation.GetString("actionDiscoverServices");
             if (value is ReadSystemProperty)
                 return Translation.GetString("actionReadSystemProperty");
-            // Tests the same type as the check above, so this branch is never reached.
-            if (value is ReadSystemProperty)
+            if (value is WriteSettingProperty)
                 return Translation.GetString("actionWriteSettingProperty");
             return Translation.GetString("actionWorking");
         }
