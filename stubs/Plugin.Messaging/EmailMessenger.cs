@@ -26,7 +26,8 @@ namespace Plugin.Messaging
             Console.WriteLine("[mail] subject: " + email.Subject);
             Console.WriteLine("[mail] body: " + email.Message);
             foreach (var attachment in email.Attachments)
-                Console.WriteLine("[mail] attachment: " + attachment.Key + " (" + attachment.Value + ")");
+                Console.WriteLine("[mail] attachment: " + attachment.Key + " (" + attachment.Value + ", "
+                    + (System.IO.File.Exists(attachment.Key) ? new System.IO.FileInfo(attachment.Key).Length + " bytes)" : "no such file)"));
         }
     }
 

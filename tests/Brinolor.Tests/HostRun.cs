@@ -13,7 +13,7 @@ namespace Brinolor.Tests
 	public static class HostRun
 	{
 		/// <param name="dataFolder">Kept after the run (for a restart with it); null = a fresh one, deleted after.</param>
-		public static string Run( string script, IDictionary<string, string> env = null, int timeoutSeconds = 120, string dataFolder = null )
+		public static string Run( string script, IDictionary<string, string> env = null, int timeoutSeconds = 120, string dataFolder = null, Action<string> awaited = null )
 		{
 			var root = RepoRoot();
 			var configuration = new DirectoryInfo( Path.TrimEndingDirectorySeparator( AppContext.BaseDirectory ) ).Parent.Name;
@@ -50,8 +50,11 @@ namespace Brinolor.Tests
 					if( !line.StartsWith( "await " ) )
 						process.StandardInput.WriteLine( line );
 					else
+					{
 						while( !Printed( output ).Contains( line.Substring( 6 ) ) && DateTime.Now < deadline && !process.HasExited )
 							System.Threading.Thread.Sleep( 200 );
+						awaited?.Invoke( line.Substring( 6 ) );
+					}
 				}
 				process.StandardInput.Close();
 				if( !process.WaitForExit( (int)Math.Max( 0, ( deadline - DateTime.Now ).TotalMilliseconds ) ) )

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace Brinolor.Tests
@@ -24,11 +23,9 @@ namespace Brinolor.Tests
 			File.Copy( Path.Combine( HostRun.RepoRoot(), "stubs", "data", "beacons.json" ), beacons, true );
 			try
 			{
-				var change = Task.Delay( 14000 ).ContinueWith( _ => File.WriteAllText( beacons,
+				var output = HostRun.Run( "await 1B:02\nwait 11\nshow\nrefresh lvBeacons\nwait 2\nshow\nwait 11\nshow\nquit\n",
+					new Dictionary<string, string> { { "BRINOLOR_BEACONS", beacons } }, awaited: _ => File.WriteAllText( beacons,
 					File.ReadAllText( beacons ).Replace( "\"rssi\": -58", "\"rssi\": -49" ).Replace( "59 00 57 03", "59 00 3C 03" ) ) );
-				var output = HostRun.Run( "wait 25\nshow\nrefresh lvBeacons\nwait 2\nshow\nwait 11\nshow\nquit\n",
-					new Dictionary<string, string> { { "BRINOLOR_BEACONS", beacons } } );
-				change.Wait();
 
 				var screens = output.Split( "\n\n" );
 				Assert.Contains( "C4:4F:33:0A:1B:01 | 87 %", Array.FindLast( screens, s => s.Contains( "Hive north | -58 dBm" ) ) );
@@ -50,7 +47,7 @@ namespace Brinolor.Tests
 			var data = Path.Combine( Path.GetTempPath(), "brinolor-" + Guid.NewGuid().ToString( "N" ) );
 			try
 			{
-				var first = HostRun.Run( "wait 14\ntype tbSearchBar 1b:01\nshow\ntype tbSearchBar SOUTH\nwait 1\nshow\nquit\n", dataFolder: data );
+				var first = HostRun.Run( "await 1B:02\nwait 1\ntype tbSearchBar 1b:01\nshow\ntype tbSearchBar SOUTH\nwait 1\nshow\nquit\n", dataFolder: data );
 				var byMac = first.Substring( first.LastIndexOf( "tbSearchBar: 1b:01" ) );
 				byMac = byMac.Substring( 0, byMac.IndexOf( "\n\n" ) );
 				Assert.Contains( "Hive north", byMac );
@@ -59,7 +56,7 @@ namespace Brinolor.Tests
 				Assert.Contains( "Hive south", byName );
 				Assert.DoesNotContain( "Hive north", byName );
 
-				var second = HostRun.Run( "wait 14\nshow\nquit\n", dataFolder: data );
+				var second = HostRun.Run( "await 1B:02\nwait 1\nshow\nquit\n", dataFolder: data );
 				var restarted = Last( second, "tbSearchBar" );
 				Assert.StartsWith( "tbSearchBar: SOUTH", restarted );
 				Assert.Contains( "(1 rows", restarted );
@@ -75,7 +72,7 @@ namespace Brinolor.Tests
 		[Fact]
 		public void QuickMenu_OpensOnARow_StartsTheDownload_AndBackClosesIt()
 		{
-			var output = HostRun.Run( "wait 14\nrow lvBeacons 0\nshow\nwait 6\nshow\nback\nshow\nquit\n" );
+			var output = HostRun.Run( "await 1B:02\nwait 1\nrow lvBeacons 0\nshow\nawait above\nwait 1\nshow\nback\nshow\nquit\n" );
 			var screens = output.Split( "\n\n" );
 
 			var opened = Array.Find( screens, s => s.Contains( "[Analytics]" ) );
@@ -90,7 +87,7 @@ namespace Brinolor.Tests
 		[Fact]
 		public void Download_ShowsProgress_ListsScriptAlerts_AndRefusesASecondTapWhileBusy()
 		{
-			var output = HostRun.Run( "wait 14\nrow lvBeacons 1\ntap btToolbarDownload\nshow\ntap OK\nwait 8\nshow\n" +
+			var output = HostRun.Run( "await 1B:02\nwait 1\nrow lvBeacons 1\ntap btToolbarDownload\nshow\ntap OK\nawait above\nwait 1\nshow\n" +
 				"tap Analytics\nwait 1\ntap Download data\nwait 6\nquit\n" );
 
 			Assert.Contains( "[alert] Beacon busy\n  The beacon is already processing another operation.", output );
@@ -113,7 +110,7 @@ namespace Brinolor.Tests
 		[Fact]
 		public void Details_OpensFromTheMenu_WithAlertsReadingsAndGeneralTabs()
 		{
-			var output = HostRun.Run( "wait 14\nrow lvBeacons 0\nwait 6\ntap Analytics\nwait 1\nshow\ntap Readings\nshow\ntap General\nshow\nquit\n" );
+			var output = HostRun.Run( "await 1B:02\nwait 1\nrow lvBeacons 0\nawait above\nwait 1\ntap Analytics\nwait 1\nshow\ntap Readings\nshow\ntap General\nshow\nquit\n" );
 
 			Assert.Contains( "== Alerts ==\ntabs: [Alerts]* [Readings] [General]\ntoolbar: [Download data]", output );
 			Assert.Contains( "== Readings ==\ntabs: [Alerts] [Readings]* [General]", output );

@@ -106,7 +106,7 @@ namespace Brinolor.Scanner.Database
 					var emailMessenger = new Plugin.Messaging.EmailMessageBuilder()
   .Subject(t_Beacon.Name + " ( " + DateTime.Now.ToString() + " )")
   .BodyAsHtml(Translation.GetString("shareMailMsg"))
-  .WithAttachment("content://" + zipFile.Path, @"application/zip")
+  .WithAttachment(zipFile.Path, @"application/zip")
   .Build();
 
 					email.SendEmail(emailMessenger);
