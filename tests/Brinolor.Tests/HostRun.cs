@@ -30,6 +30,9 @@ namespace Brinolor.Tests
 				UseShellExecute = false,
 			};
 			info.Environment["BRINOLOR_DATA"] = data;
+			// The sample beacons and catalogue, whatever another test has set in this process.
+			info.Environment["BRINOLOR_BEACONS"] = Path.Combine( root, "stubs", "data", "beacons.json" );
+			info.Environment["BRINOLOR_MOBILE_SERVICE"] = Path.Combine( root, "stubs", "data" );
 			if( env != null )
 				foreach( var pair in env )
 					info.Environment[pair.Key] = pair.Value;

@@ -381,12 +381,10 @@ namespace Brinolor.Scanner.Database
             }
 
             //Centering
-            double l_Lowest = t_Series.Points.Count <= 2 ? 0 : t_Series.Points.Min(q => q.Y);
-            // With exactly two points the real values are ignored and 0, 1 and .5 are used, which
-            // gives a range of -0.25 to 1.25.
-            double l_Highest = t_Series.Points.Count <= 2 ? 1 : t_Series.Points.Max(q => q.Y);
+            double l_Lowest = t_Series.Points.Min(q => q.Y);
+            double l_Highest = t_Series.Points.Max(q => q.Y);
        
-            var l_Avarage = t_Series.Points.Count <= 2 ? .5 : t_Series.Points.Average(q => q.Y);
+            var l_Avarage = t_Series.Points.Average(q => q.Y);
             //Min
             t_Axis.Minimum = l_Lowest - (l_Avarage - l_Lowest) * 0.5;
             // Padding is half the distance from the mean to each extreme. For values 10, 20 and 60

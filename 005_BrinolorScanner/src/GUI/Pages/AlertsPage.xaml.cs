@@ -499,11 +499,8 @@ namespace Brinolor.Scanner.GUI.Pages
 			}
 			else
 			{
-				// With two points the axis is pinned to 0..1 instead of the points' own range, so
-				// two readings fall outside the visible window; only three or more points set the
-				// range from the data.
-				var min = allPoints.Length <= 2 ? 0 : allPoints.Min();
-				var max = allPoints.Length <= 2 ? 1 : allPoints.Max();
+				var min = allPoints.Min();
+				var max = allPoints.Max();
 
 				dataAxis.Minimum = min;
 				dataAxis.Maximum = max;
@@ -527,6 +524,7 @@ namespace Brinolor.Scanner.GUI.Pages
 				model.ResetAllAxes();
 
 				EndReloadAction?.Invoke();
+				EndReloadAction = null;
 
 				NeedRefreshData = false;
 			}

@@ -126,7 +126,7 @@ namespace Brinolor.Scanner.GUI.Pages
                 return;
             }
             
-            ((dynamic)(((Switch)sender).BindingContext as SensorBaseVM)).BeaconSetting.IsOn = e.Value;
+            (VM.Beacon as BrinolorBeacon_v0_VM).SetSensorOn((int)t_Sensor.ID, e.Value);
         }
 
         /// <summary>
