@@ -84,6 +84,18 @@ namespace Brinolor.BeaconsLib
                               ref T t_Field, T t_Value,
                               byte[] t_BeaconValue = null)
         {
+            var memberExpression = t_Property.Body as MemberExpression;
+            if (memberExpression == null)
+            {
+                throw new ArgumentException("You must pass a lambda of the form: '() => Class.Property' or '() => object.Property'");
+            }
+            Set(ref t_Field, t_Value, t_BeaconValue, memberExpression.Member.Name);
+        }
+        /// <summary>
+        /// The same as the expression form, with the property name given by the caller.
+        /// </summary>
+        protected void Set<T>(ref T t_Field, T t_Value, byte[] t_BeaconValue = null, [CallerMemberName] string t_lp_PropertyName = null)
+        {
             // TimeSpans are compared by total milliseconds before the general Equals check.
             if (t_Value is TimeSpan)
             {
@@ -99,33 +111,16 @@ namespace Brinolor.BeaconsLib
             // or raised, which fits loading values read from the beacon.
             if (SupressNotification) return;            
 
-            var memberExpression = t_Property.Body as MemberExpression;
-            if (memberExpression == null)
-            {
-                throw new ArgumentException("You must pass a lambda of the form: '() => Class.Property' or '() => object.Property'");
-            }
             byte[] buf = t_BeaconValue;
 
             // Module 1 is labelled "Device"; any other module must match a sensor ID on the
             // beacon, or FirstOrDefault returns null and GetType throws.
-            mBeacon.AddPendingSetting(new ChangeSettingVM(mModuleID,PropertiesIDs[memberExpression.Member.Name], buf, mModuleID == 1 ? "Device" : mBeacon.Sensors.FirstOrDefault(q => q.ID == mModuleID).GetType().Name, memberExpression.Member.Name));
+            mBeacon.AddPendingSetting(new ChangeSettingVM(mModuleID,PropertiesIDs[t_lp_PropertyName], buf, mModuleID == 1 ? "Device" : mBeacon.Sensors.FirstOrDefault(q => q.ID == mModuleID).GetType().Name, t_lp_PropertyName));
 
 
 
             if (this.PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(memberExpression.Member.Name));
-        }
-        /// <summary>
-        /// The same as the expression form, with the property name given by the caller.
-        /// </summary>
-        protected void Set<T>(ref T t_Field, T t_Value, byte[] t_BeaconValue = null, [CallerMemberName] string t_lp_PropertyName = null)
-        {
-            if (t_Value is TimeSpan && ((TimeSpan)(object)t_Field).TotalMilliseconds == ((TimeSpan)(object)t_Value).TotalMilliseconds) return;
-            if (t_Field.Equals(t_Value)) return;
-            t_Field = t_Value;
-            if (SupressNotification) return;
-            mBeacon.AddPendingSetting(new ChangeSettingVM(mModuleID, PropertiesIDs[t_lp_PropertyName], t_BeaconValue, mModuleID == 1 ? "Device" : mBeacon.Sensors.FirstOrDefault(q => q.ID == mModuleID).GetType().Name, t_lp_PropertyName));
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(t_lp_PropertyName));
+                PropertyChanged(this, new PropertyChangedEventArgs(t_lp_PropertyName));
         }
         /// <summary>
         /// уведомление об изменении любой настройки

@@ -31,6 +31,7 @@ namespace Brinolor.Com.Beaconslib
 			[JsonIgnore] public byte[] Value = new byte[0], SystemValue = new byte[0];
 		}
 
+		readonly string mPath = FindData();
 		readonly List<Beacon> mBeacons;
 		readonly List<IBLEManagerCallbacks> mCallbacks = new List<IBLEManagerCallbacks>();
 		readonly BlockingCollection<Action> mQueue = new BlockingCollection<Action>();
@@ -39,27 +40,27 @@ namespace Brinolor.Com.Beaconslib
 
 		DateTime mLoaded;
 
-		BLEManagerCore(List<Beacon> t_Beacons)
+		BLEManagerCore()
 		{
-			mBeacons = t_Beacons;
-			mLoaded = File.GetLastWriteTimeUtc(FindData("BRINOLOR_BEACONS", "beacons.json"));
+			mBeacons = Load();
+			mLoaded = File.GetLastWriteTimeUtc(mPath);
 			mWorker = new Thread(() => { foreach (var a in mQueue.GetConsumingEnumerable()) a(); }) { IsBackground = true, Name = "BLE callbacks" };
 			mWorker.Start();
 		}
 
 		public static IBLEManager Create(Android.Content.Context t_Context)
 		{
-			return new BLEManagerCore(Load());
+			return new BLEManagerCore();
 		}
 
-		static List<Beacon> Load() => JsonConvert.DeserializeObject<List<Beacon>>(File.ReadAllText(FindData("BRINOLOR_BEACONS", "beacons.json")));
+		List<Beacon> Load() => JsonConvert.DeserializeObject<List<Beacon>>(File.ReadAllText(mPath));
 
-		/// <summary>The file the variable names, else stubs/data/name under the current folder or a folder above the executable.</summary>
-		static string FindData(string t_lp_Variable, string t_lp_Name)
+		/// <summary>The file BRINOLOR_BEACONS names, else stubs/data/beacons.json under the current folder or a folder above the executable.</summary>
+		static string FindData()
 		{
-			var path = Environment.GetEnvironmentVariable(t_lp_Variable);
+			var path = Environment.GetEnvironmentVariable("BRINOLOR_BEACONS");
 			if (!string.IsNullOrEmpty(path)) return path;
-			var rel = Path.Combine("stubs", "data", t_lp_Name);
+			var rel = Path.Combine("stubs", "data", "beacons.json");
 			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null && !File.Exists(rel); dir = dir.Parent)
 				if (File.Exists(Path.Combine(dir.FullName, rel))) return Path.Combine(dir.FullName, rel);
 			return rel;
@@ -107,7 +108,7 @@ namespace Brinolor.Com.Beaconslib
 			lock (mBeacons)
 			{
 				// A scan hears the beacons as the file now has them, when it was changed (RSSI and advert).
-				var changed = File.GetLastWriteTimeUtc(FindData("BRINOLOR_BEACONS", "beacons.json"));
+				var changed = File.GetLastWriteTimeUtc(mPath);
 				if (mScanTimer == null && changed != mLoaded)
 				{
 					mLoaded = changed;

@@ -1,6 +1,7 @@
 // Stand-in for Android.App of Mono.Android: Application, Activity (lifecycle, permissions), the manifest attributes, dialogs.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Threading;
 using Android.Content;
@@ -34,12 +35,9 @@ namespace Android.App
 	{
 		readonly List<IActivityLifecycleCallbacks> callbacks = new List<IActivityLifecycleCallbacks>();
 
-		public Application() { Context = this; }
+		public Application() { }
 
-		public Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { Context = this; }
-
-		/// <summary>The running application (Android's Application.Context).</summary>
-		public static Context Context { get; private set; }
+		public Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
 		public virtual void OnCreate() { }
 
@@ -117,9 +115,6 @@ namespace Android.App
 			resumed = true;
 			OnResume();
 		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void PerformConfigurationChanged(Configuration newConfig) => OnConfigurationChanged(newConfig);
 
 		protected virtual void OnCreate(Bundle savedInstanceState) => Application?.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
 
@@ -201,7 +196,7 @@ namespace Android.App
 	}
 
 	/// <summary>A dialog window; shown ones are listed in <see cref="Showing"/> for the text screen.</summary>
-	public class Dialog : Java.Lang.Object, IDialogInterface
+	public class Dialog : Java.Lang.Object
 	{
 		/// <summary>The dialogs shown and not dismissed, oldest first (UI thread only).</summary>
 		public static readonly List<Dialog> Showing = new List<Dialog>();
@@ -212,8 +207,6 @@ namespace Android.App
 
 		public string Title { get; protected set; }
 
-		public bool IsShowing => Showing.Contains(this);
-
 		/// <summary>Lines the text screen prints for this dialog.</summary>
 		public virtual IEnumerable<string> Describe()
 		{
@@ -222,8 +215,6 @@ namespace Android.App
 
 		/// <summary>Presses the button with this text; false when there is none.</summary>
 		public virtual bool Click(string buttonText) => false;
-
-		public void SetTitle(string title) => Title = title;
 
 		public virtual void Show()
 		{
@@ -235,25 +226,18 @@ namespace Android.App
 
 	public class AlertDialog : Dialog
 	{
-		readonly List<(string Text, DialogButtonType Which, EventHandler<DialogClickEventArgs> Handler)> buttons =
-			new List<(string, DialogButtonType, EventHandler<DialogClickEventArgs>)>();
+		readonly List<(string Text, EventHandler<DialogClickEventArgs> Handler)> buttons =
+			new List<(string, EventHandler<DialogClickEventArgs>)>();
 
 		protected AlertDialog(Context context) : base(context) { }
 
 		public string Message { get; private set; }
 
-		public IEnumerable<string> ButtonTexts
-		{
-			get { foreach (var b in buttons) yield return b.Text; }
-		}
-
-		public void SetMessage(string message) => Message = message;
-
 		public override IEnumerable<string> Describe()
 		{
 			yield return "[dialog] " + Title;
 			if (!string.IsNullOrEmpty(Message)) yield return "  " + Message;
-			yield return "  buttons: " + string.Join(" | ", ButtonTexts);
+			yield return "  buttons: " + string.Join(" | ", buttons.Select(b => b.Text));
 		}
 
 		public override bool Click(string buttonText)
@@ -262,7 +246,7 @@ namespace Android.App
 			{
 				if (b.Text != buttonText) continue;
 				Dismiss();
-				b.Handler?.Invoke(this, new DialogClickEventArgs(b.Which));
+				b.Handler?.Invoke(this, new DialogClickEventArgs());
 				return true;
 			}
 			return false;
@@ -286,25 +270,16 @@ namespace Android.App
 				return this;
 			}
 
-			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => AddButton(text, DialogButtonType.Positive, handler);
+			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => AddButton(text, handler);
 
-			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => AddButton(text, DialogButtonType.Negative, handler);
 
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => AddButton(text, DialogButtonType.Neutral, handler);
-
-			Builder AddButton(string text, DialogButtonType which, EventHandler<DialogClickEventArgs> handler)
+			Builder AddButton(string text, EventHandler<DialogClickEventArgs> handler)
 			{
-				dialog.buttons.Add((text, which, handler));
+				dialog.buttons.Add((text, handler));
 				return this;
 			}
 
 			public AlertDialog Create() => dialog;
-
-			public AlertDialog Show()
-			{
-				dialog.Show();
-				return dialog;
-			}
 		}
 	}
 }

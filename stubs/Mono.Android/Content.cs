@@ -25,23 +25,8 @@ namespace Android.Content
 		public ContextWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 	}
 
-	public interface IDialogInterface : IJavaObject
-	{
-		void Dismiss();
-	}
-
-	public enum DialogButtonType
-	{
-		Positive = -1,
-		Negative = -2,
-		Neutral = -3,
-	}
-
 	public class DialogClickEventArgs : EventArgs
 	{
-		public DialogClickEventArgs(DialogButtonType which) { Which = which; }
-
-		public DialogButtonType Which { get; }
 	}
 }
 

@@ -140,9 +140,5 @@ namespace Java.IO
 		public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
 
 		public string AbsolutePath { get; }
-
-		public string Path => AbsolutePath;
-
-		public override string ToString() => AbsolutePath;
 	}
 }

@@ -27,9 +27,6 @@ namespace Android.OS
 		/// <summary>Raised on the loop thread each time the queue runs out of due messages.</summary>
 		public event Action Idle;
 
-		/// <summary>Raised on the loop thread when a message throws; unhandled, the message is printed and the loop goes on.</summary>
-		public static event Action<System.Exception> UnhandledException;
-
 		public static Looper MyLooper() => current;
 
 		public static void Prepare()
@@ -110,8 +107,7 @@ namespace Android.OS
 					}
 					catch (System.Exception ex)
 					{
-						if (UnhandledException != null) UnhandledException(ex);
-						else Console.Error.WriteLine("[exception] " + ex);
+						Console.Error.WriteLine("[exception] " + ex);
 					}
 				}
 				else if (wasBusy)
@@ -120,25 +116,6 @@ namespace Android.OS
 					Idle?.Invoke();
 				}
 			}
-		}
-	}
-
-	public class Handler : Java.Lang.Object
-	{
-		readonly Looper looper;
-
-		public Handler(Looper looper) { this.looper = looper; }
-
-		public bool Post(Action action)
-		{
-			looper.Post(action);
-			return true;
-		}
-
-		public bool PostDelayed(Action action, long delayMillis)
-		{
-			looper.Post(action, delayMillis);
-			return true;
 		}
 	}
 

@@ -61,35 +61,16 @@ namespace Android.Runtime
 		public static Delegate CreateDelegate(Delegate dlg) => dlg;
 	}
 
-	public class JavaList : Java.Lang.Object, IList
+	public class JavaList : ArrayList
 	{
-		readonly ArrayList items = new ArrayList();
-
 		public static JavaList FromJniHandle(IntPtr handle, JniHandleOwnership transfer) => handle == IntPtr.Zero ? null : new JavaList();
 
 		public static IntPtr ToLocalJniHandle(IList items) => IntPtr.Zero;
-
-		public object this[int index] { get => items[index]; set => items[index] = value; }
-		public bool IsFixedSize => false;
-		public bool IsReadOnly => false;
-		public int Count => items.Count;
-		public bool IsSynchronized => false;
-		public object SyncRoot => items.SyncRoot;
-		public int Add(object value) => items.Add(value);
-		public void Clear() => items.Clear();
-		public bool Contains(object value) => items.Contains(value);
-		public void CopyTo(Array array, int index) => items.CopyTo(array, index);
-		public IEnumerator GetEnumerator() => items.GetEnumerator();
-		public int IndexOf(object value) => items.IndexOf(value);
-		public void Insert(int index, object value) => items.Insert(index, value);
-		public void Remove(object value) => items.Remove(value);
-		public void RemoveAt(int index) => items.RemoveAt(index);
 	}
 
 	public static unsafe class JNIEnv
 	{
 		public static IntPtr FindClass(string classname, ref IntPtr cachedJniClassHandle) => cachedJniClassHandle;
-		public static IntPtr FindClass(string classname) => IntPtr.Zero;
 		public static IntPtr GetFieldID(IntPtr jclass, string name, string sig) => IntPtr.Zero;
 		public static IntPtr GetObjectField(IntPtr jobject, IntPtr jfieldID) => IntPtr.Zero;
 		public static void SetField(IntPtr jobject, IntPtr jfieldID, IntPtr val) { }

@@ -111,8 +111,6 @@ namespace Android.Views
 
 		public ViewGroup(Context context) : base(context) { }
 
-		public int ChildCount => children.Count;
-
 		public void AddView(View child) => children.Add(child);
 
 		public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;

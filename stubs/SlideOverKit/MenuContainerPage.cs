@@ -8,14 +8,7 @@ namespace SlideOverKit
     {
         public MenuContainerPage()
         {
-            HideMenuAction = () =>
-            {
-                if (SlideMenu != null)
-                {
-                    SlideMenu.IsVisible = false;
-                    SlideMenu.IsShown = false;
-                }
-            };
+            HideMenuAction = () => SlideMenu?.Hide();
         }
 
         public SlideMenuView SlideMenu { get; set; }

@@ -67,6 +67,11 @@ namespace SlideOverKit
                 page.HideMenu();
                 return;
             }
+            Hide();
+        }
+
+        internal void Hide()
+        {
             IsVisible = false;
             IsShown = false;
         }

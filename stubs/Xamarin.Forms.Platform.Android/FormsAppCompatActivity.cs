@@ -33,14 +33,11 @@ namespace Xamarin.Forms.Platform.Android
 	/// <summary>The window of the shown application: root page and modal stack, as Application.NavigationProxy's inner navigation.</summary>
 	public sealed class ScreenPlatform : INavigation
 	{
-		readonly Application application;
 		readonly List<Page> modals = new List<Page>();
 
-		ScreenPlatform(Application application) { this.application = application; }
+		ScreenPlatform() { }
 
 		public static ScreenPlatform Current { get; private set; }
-
-		public Application Application => application;
 
 		public Page Root { get; private set; }
 
@@ -53,7 +50,7 @@ namespace Xamarin.Forms.Platform.Android
 
 		internal static void Show(Application application)
 		{
-			var platform = new ScreenPlatform(application);
+			var platform = new ScreenPlatform();
 			Current = platform;
 			application.NavigationProxy.Inner = platform;
 			application.PropertyChanged += (s, e) =>

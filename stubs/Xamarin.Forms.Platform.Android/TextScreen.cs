@@ -11,13 +11,11 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public static class TextScreen
 	{
+		/// <summary>The open DisplayAlert / DisplayActionSheet requests (AlertArguments, ActionSheetArguments), oldest first.</summary>
 		static readonly List<object> alerts = new List<object>();
 		static readonly object subscriber = new object();
 		static global::Android.OS.Looper looper;
 		static string lastPrinted;
-
-		/// <summary>The open DisplayAlert / DisplayActionSheet requests (AlertArguments, ActionSheetArguments), oldest first.</summary>
-		public static IReadOnlyList<object> Alerts => alerts;
 
 		internal static void Attach(global::Android.OS.Looper uiLooper)
 		{
@@ -43,9 +41,7 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			try
 			{
-				var snapshot = new Snapshot();
-				snapshot.Build();
-				return string.Join(Environment.NewLine, snapshot.Lines) + Environment.NewLine;
+				return string.Join(Environment.NewLine, Take().Lines) + Environment.NewLine;
 			}
 			catch (Exception ex)
 			{

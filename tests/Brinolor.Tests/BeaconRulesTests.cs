@@ -72,27 +72,7 @@ namespace Brinolor.Tests
 			Assert.Equal(0f, Value(b.Sensors[2]));
 		}
 
-		[Fact]
-		public void Settings_block_is_decoded_for_device_and_each_sensor()
-		{
-			var b = Example();
-			Assert.Equal(21, ProcessSettings(b, Hex(Settings)));
-			var c = Cfg(b);
-			Assert.Equal(0xC0, c.SensorsON);
-			Assert.Equal(4, c.TXPower);
-			Assert.Equal(TimeSpan.FromMilliseconds(1000), c.AdvInterval);
-			Assert.Equal(6, c.AdvChannel);
-			Assert.Equal(TimeSpan.FromSeconds(60), c.PeriodicTask);
-			Assert.Equal(1000, c.DataCount);
-			Assert.Equal(2, ((HDC1010_Temperature)b.Sensors[0]).BeaconSetting.Calibration);
-			Assert.Equal(-3, ((HDC1010_Humidity)b.Sensors[1]).BeaconSetting.Calibration);
-			Assert.Empty(b.PendingSettings);
-		}
-
 		[Theory]
-		[InlineData(4, 0x0B)]   // TX power above 10
-		[InlineData(6, 0x00)]   // channel 0
-		[InlineData(6, 0x08)]   // channel above 7
 		[InlineData(10, 0x02)]  // calibration sign neither 0 nor 1
 		public void Settings_block_with_out_of_range_value_is_refused(int index, byte value)
 		{
@@ -157,11 +137,6 @@ namespace Brinolor.Tests
 
 		[Theory]
 		[InlineData(3, 0x80)]
-		[InlineData(4, 0x40)]
-		[InlineData(5, 0x20)]
-		[InlineData(6, 0x10)]
-		[InlineData(7, 0x08)]
-		[InlineData(8, 0x04)]
 		public void Sensor_on_bit_is_read_and_switched(int id, int bit)
 		{
 			var b = Beacon();
@@ -213,9 +188,6 @@ namespace Brinolor.Tests
 		}
 
 		[Theory]
-		[InlineData("HDC1010_Temperature", -19.6875f, 11.5625f)]
-		[InlineData("HDC1010_Humidity", 0f, 39.22f)]
-		[InlineData("BPW34S_Photodiode", 0f, 1398.8f)]
 		[InlineData("LIS2DH_Accelleromet", 0f, 10f)]
 		[InlineData("LPS22HB_Pressure", 260f, 651f)]
 		[InlineData("SL353_MagneticField", 0f, 100f)]

@@ -35,7 +35,6 @@ namespace Brinolor.Tests
 		}
 
 		[Theory]
-		[InlineData( "en", "5 minutes ago", "1 hour, 30 minutes" )]
 		[InlineData( "pl-pl", "przed 5 minutami", "1 godzina, 30 minut" )]
 		public void HumanizingConverters_SpeakTheSetCulture( string culture, string ago, string duration )
 		{

@@ -7,8 +7,7 @@ namespace Brinolor.Scanner.Controls
         /// </summary>
         public static string ToHex(Xamarin.Forms.Color color)
         {
-            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}",
-                (int)(color.A * 255), (int)(color.R * 255), (int)(color.G * 255), (int)(color.B * 255));
+            return color.ToHex();
         }
     }
 }
