@@ -1,4 +1,4 @@
-// Stand-in for the Android screen: prints the shown Forms screen as text and runs the touch commands of DESIGN.md on the UI loop.
+// Stand-in for the Android screen: prints the shown Forms screen as text and runs the screen commands listed in the README on the UI loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;

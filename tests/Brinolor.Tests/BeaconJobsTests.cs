@@ -33,7 +33,7 @@ namespace Brinolor.Tests
 
 		static readonly string Json = JsonConvert.SerializeObject(new[]
 		{
-			// GAPS.md §7 worked example
+			// the example beacon: its advert, settings and history bytes
 			Beacon("01", Settings(0xC0), new Dictionary<int, string> { [2] = "00 00 05 64 65 66 67 68",
 				[3] = "00 01 05 " + string.Join(" ", Enumerable.Range(0x64, 25).Select(q => q.ToString("X2"))), [4] = "00 00 03 00 32 64" },
 				advert: "02 01 06 0A FF 59 00 57 03 00 C0 7E 80 64"),

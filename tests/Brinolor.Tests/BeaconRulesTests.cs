@@ -14,7 +14,7 @@ using Setting = Brinolor.BeaconsLib.Beacons.BrinolorBeacon_v0.CBeaconSetting;
 
 namespace Brinolor.Tests
 {
-	// Rules of the beacon library, on the worked example of GAPS.md §7.
+	// Rules of the beacon library, on the example beacon's advert, settings and history bytes.
 	public class BeaconRulesTests
 	{
 		const string Advert = "02 01 06 0A FF 59 00 57 03 00 C0 7E 80 64";

@@ -9,7 +9,7 @@ using Xunit;
 namespace Brinolor.Tests
 {
 	/// <summary>
-	/// Issue 8 jobs 6, 7 and 10 through the host: the details page of the sample beacon "Hive north"
+	/// The alerts and readings tabs and the alert details through the host: the details page of the sample beacon "Hive north"
 	/// (reached by its quick menu's Analytics button after the download). A line "#" in a script
 	/// prints "unknown command: #", which splits the output into steps.
 	/// </summary>

@@ -4,7 +4,7 @@ using static Brinolor.Tests.DetailsJobsTests;
 
 namespace Brinolor.Tests
 {
-	/// <summary>Issue 8 jobs 8 and 9 through the host: the General tab and the alert thresholds.</summary>
+	/// <summary>Jobs through the host: the General tab and the alert thresholds.</summary>
 	public class DetailsSettingsJobsTests
 	{
 		[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 namespace Brinolor.Tests
 {
 	/// <summary>
-	/// Issue 8, jobs 1-5 on the scanner screen, each run through the host with the sample beacons:
+	/// The jobs on the scanner screen, each run through the host with the sample beacons:
 	/// rescan, search, quick menu, download, details. The scanner's filter and sort rule is
 	/// private to ScannerPage and is checked through the search and download jobs.
 	/// </summary>
