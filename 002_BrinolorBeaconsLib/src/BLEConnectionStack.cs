@@ -438,9 +438,9 @@ namespace Brinolor.BeaconsLib
                         // Unknown states are sent to the disconnect or connect error path by what
                         // was being tried.
                         if (Beacon.ConnectionState == en_ConnectionState.TryDisconnect || Beacon.ConnectionState == en_ConnectionState.Disconnecting)
-                            DisconnectionError(new ConnectStateErrorArgs(t_n_Status));
+                            DisconnectionError(new ConnectStateErrorArgs(t_n_ConStatus));
                         else
-                            ConnectionError(new ConnectStateErrorArgs(t_n_Status));
+                            ConnectionError(new ConnectStateErrorArgs(t_n_ConStatus));
                         break;
                 }
             }

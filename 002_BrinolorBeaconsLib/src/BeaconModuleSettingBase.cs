@@ -105,7 +105,7 @@ namespace Brinolor.BeaconsLib
                 if (ff==true) return;
             }
             // An equal value returns early, so nothing is queued and no event is raised.
-            if (t_Field.Equals(t_Value)) return;
+            if (Equals(t_Field, t_Value)) return;
             t_Field = t_Value;
             // The field is still stored while notifications are suppressed, but nothing is queued
             // or raised, which fits loading values read from the beacon.

@@ -25,6 +25,7 @@ namespace Brinolor.BeaconsLib
         BLEManagerCallback Callback;
 
         Timer ScanningTimer;
+        CancellationTokenSource StackControllerCancel = new CancellationTokenSource();
         IBrinolorBeaconFactory BeaconFactory { get; set; }
         public BrinolorBeaconsManager(IBLEManager t_BleManager)
         {
@@ -32,12 +33,11 @@ namespace Brinolor.BeaconsLib
             VM = new BrinolorBeaconsManagerVM();
             Callback = new BLEManagerCallback(this);
             BleManager.AddCallback(Callback);
-            RunStackController(CancellationToken.None);
+            RunStackController(StackControllerCancel.Token);
         }
 
         /// <summary>
-        /// One background loop drives all beacons every 250 ms; with no way to cancel it, it runs
-        /// for the manager's whole life.
+        /// One background loop drives all beacons every 250 ms, until the manager is disposed.
         /// </summary>
         void RunStackController(CancellationToken token)
         {
@@ -95,8 +95,8 @@ namespace Brinolor.BeaconsLib
         #region Управление маяками
         public void ClearBeacons()
         {
-            VM.Beacons.Clear();
-            Callback.Scanned.Clear();
+            lock (BeaconsLock) VM.Beacons.Clear();
+            lock (Callback.ScannedLock) Callback.Scanned.Clear();
         }
 
         public static BrinolorBeaconsManager Init(IBLEManager t_BleManager, IBrinolorBeaconFactory t_BeaconFactory)
@@ -107,6 +107,8 @@ namespace Brinolor.BeaconsLib
         public void Dispose()
         {
             BleManager.RemoveCallback(Callback);
+            StackControllerCancel.Cancel();
+            ScanningTimer?.Stop();
         }
         #endregion Управление маяками
 
@@ -176,7 +178,8 @@ namespace Brinolor.BeaconsLib
         public BrinolorBeaconBase GetBeacon(String t_lp_Address)
         {
             // MAC addresses are matched ignoring case.
-            return VM.Beacons.FirstOrDefault(beacon => String.Equals(beacon.MacAddress, t_lp_Address, StringComparison.OrdinalIgnoreCase));
+            lock (BeaconsLock)
+                return VM.Beacons.FirstOrDefault(beacon => String.Equals(beacon.MacAddress, t_lp_Address, StringComparison.OrdinalIgnoreCase));
         }
 
 
@@ -185,7 +188,7 @@ namespace Brinolor.BeaconsLib
             BrinolorBeaconsManager mManager;
             BrinolorBeaconsManagerVM VM;
             public List<String> Scanned = new List<String>();
-            Object ScannedLock = new object();
+            public Object ScannedLock = new object();
             public BLEManagerCallback(BrinolorBeaconsManager t_Manager)
             {
                 mManager = t_Manager;

@@ -91,11 +91,12 @@ namespace Brinolor.Tests
 			Cfg(b).PeriodicTask = TimeSpan.FromSeconds(300);
 			t.Calibration = -4;
 			t.LimitMax = 30;
+			((BPW34S_Photodiode)b.Sensors[2]).BeaconSetting.LimitMax = 1400;  // the lux curve's byte 100
 			b.SetSensorOn(4, false);
 			Cfg(b).TXPower = 7;
 			Cfg(b).AdvChannel = 6;  // unchanged: nothing queued
 			var writes = b.PendingSettings.Select(p => Convert.ToHexString(new[] { p.ModuleID, p.PropertyID }.Concat(p.Value).ToArray()));
-			Assert.Equal(new[] { "0104012C", "02010104", "0204009F", "01008000", "01010700" }, writes);
+			Assert.Equal(new[] { "0104012C", "02010104", "0204009F", "04030064", "01008000", "01010700" }, writes);
 		}
 
 		[Fact]
@@ -224,6 +225,11 @@ namespace Brinolor.Tests
 			Assert.Equal(56.5f, Value(h), 2);
 			b.UpdateSensorsData(Hex("00 00 04 80 00 80 00 00 00 02 80 00"), 0);
 			AssertHistory(t, TimeSpan.FromSeconds(30), 41.01f, 41.01f);
+			AssertHistory(h, TimeSpan.FromSeconds(30), 56.5f);
+
+			// An odd byte count: its last byte is no reading, and the next block starts after it.
+			b.UpdateSensorsData(Hex("00 00 03 80 00 80 00 00 02 80 00"), 0);
+			AssertHistory(t, TimeSpan.FromSeconds(30), 41.01f);
 			AssertHistory(h, TimeSpan.FromSeconds(30), 56.5f);
 		}
 	}

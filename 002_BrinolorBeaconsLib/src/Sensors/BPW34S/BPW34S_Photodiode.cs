@@ -155,12 +155,15 @@ namespace Brinolor.BeaconsLib.Sensors.BPW34S
         }
 
         /// <summary>
-        /// Plain truncating cast to byte, not the inverse of GetValue, so a limit goes out as its
-        /// integer part.
+        /// Lux to byte, the inverse of GetValue: the highest byte whose lux does not exceed the
+        /// value. Example: 1400 gives 100.
         /// </summary>
         private static byte SetValue(float t_f_Value)
         {
-            return (byte)t_f_Value;
+            byte t_b = 0;
+            while (t_b < 255 && GetValue((byte)(t_b + 1)) <= t_f_Value)
+                t_b++;
+            return t_b;
         }
 
         #endregion static methods

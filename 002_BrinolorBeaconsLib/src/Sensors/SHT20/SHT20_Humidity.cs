@@ -41,9 +41,9 @@ namespace Brinolor.BeaconsLib.Sensors.SHT20
                 // Refreshes the interval from byte 17 of the scan record, in seconds, before
                 // timestamps are computed.
                 Setting.Interval = TimeSpan.FromSeconds(t_Beacon.ScanRecord[17]);
-                // Rounds up, so an odd length reads one byte past the declared length; for
-                // example, 5 bytes gives 3 readings.
-                int n_BytesCount = (n_BytesLen + 1) / 2;
+                // Whole pairs only; the odd byte of an odd length is skipped after them, so 5 bytes
+                // give 2 readings and the next sensor starts after all 5.
+                int n_BytesCount = n_BytesLen / 2;
                 List<CItem> _tmpList = new List<CItem>(n_BytesCount);
 
                 DateTime _date = DateTime.UtcNow;
@@ -56,6 +56,7 @@ namespace Brinolor.BeaconsLib.Sensors.SHT20
                     _tmpList.Add(new CItem(_curDate, _f_Humidity));
                     t_n_Offset += 2;
                 }
+                t_n_Offset += n_BytesLen % 2;
                 mReadings.AddRange(_tmpList);
             }
             finally

@@ -76,9 +76,9 @@ namespace Brinolor.BeaconsLib.Sensors.SHT20
                 // record and saved in Setting, which must not be null.
                 Setting.Interval = TimeSpan.FromSeconds(t_Beacon.ScanRecord[17]);
 
-                // The byte count is rounded up to whole pairs, so an odd count still reads its
-                // last pair and takes one byte past the counted length.
-                var l_n_Count = (l_n_Bytes + 1) / 2;
+                // Whole pairs only; the odd byte of an odd count is skipped after them, so the next
+                // sensor starts right after the counted length.
+                var l_n_Count = l_n_Bytes / 2;
 
                 var l_Readings = new List<CItem>(l_n_Count);
 
@@ -94,6 +94,7 @@ namespace Brinolor.BeaconsLib.Sensors.SHT20
                     t_n_Offset += 2;
                     l_n_Count--;
                 }
+                t_n_Offset += l_n_Bytes % 2;
 
                 mReadings.AddRange(l_Readings);
             }
