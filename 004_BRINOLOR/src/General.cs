@@ -85,8 +85,11 @@ namespace Brinolor
 			mTime.Reset( );
 			mTime.Start( ); 
 
-			// The callback checks the source that was current when Start ran, so a later Stop that
-			// swaps in a new source still cancels this run.
+			// A stopped timer starts again on a fresh source.
+			if( mCancellation.IsCancellationRequested )
+				mCancellation = new CancellationTokenSource( );
+			// The callback checks the source that was current when Start ran, so a later Stop
+			// still cancels this run.
 			CancellationTokenSource cts = mCancellation; // safe copy
 			// A cancelled delay still runs the continuation, which is what stops the stopwatch.
 			Task.Delay( mPeriod, cts.Token )
@@ -102,11 +105,8 @@ namespace Brinolor
 		public void Stop()
 		{
 			mTime.Stop( ); 
-			// Cancels the old source while Canceled then reads the fresh one, which is not
-			// cancelled.
-			Interlocked
-				.Exchange( ref mCancellation, new CancellationTokenSource( ) )
-				.Cancel( );
+			// Canceled reads this source, so it stays true until the next Start.
+			mCancellation.Cancel( );
 		}
 
 		public bool Canceled

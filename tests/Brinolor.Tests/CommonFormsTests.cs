@@ -80,6 +80,21 @@ namespace Brinolor.Tests
 		}
 
 		[Fact]
+		public void Timer_StopCancelsTheRunAndTellsIt_AStartAfterwardsFiresAgain()
+		{
+			var fired = new System.Threading.SemaphoreSlim( 0 );
+			var timer = new Brinolor.Timer( TimeSpan.FromMilliseconds( 100 ), ( ) => fired.Release( ) );
+			timer.Start( );
+			timer.Stop( );
+			Assert.True( timer.Canceled );
+			Assert.False( fired.Wait( 400 ) );
+
+			timer.Start( );
+			Assert.False( timer.Canceled );
+			Assert.True( fired.Wait( 5000 ) );
+		}
+
+		[Fact]
 		public void CheckboxImageView_TapFlipsChecked_SwapsImage_RaisesCheckedChanged()
 		{
 			var on = ImageSource.FromFile( "Battery_Filter_On.png" );
