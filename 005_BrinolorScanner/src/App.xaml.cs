@@ -78,7 +78,8 @@ namespace Brinolor.Scanner
                 if (!e.Observed)
                 {
                     // Marking the exception observed keeps the runtime's unobserved-exception
-                    // policy from escalating it.
+                    // policy from escalating it; it is logged first.
+                    Serilog.Log.Error(e.Exception, "Unobserved task exception");
                     e.SetObserved();
                 }
             };

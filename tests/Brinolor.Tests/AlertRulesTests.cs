@@ -66,6 +66,31 @@ namespace Brinolor.Tests
 		}
 
 		[Fact]
+		public void Summaries_show_the_peak_above_and_the_lowest_below_and_each_sensor_starts_afresh()
+		{
+			// A temperature run above then below; two humidity sensors, the first ending inside a
+			// run above, the second starting in range.
+			var temperature = new HDC1010_Temperature(2, null);
+			var first = new HDC1010_Humidity(3, null);
+			var second = new HDC1010_Humidity(4, null);
+			var b = new BrinolorBeacon_v0_VM("AA:BB:CC:DD:EE:FF", new SensorBaseVM[] { temperature, first, second }, null);
+			b.ProcessSetting(Convert.FromHexString("000012C0042807003C0A"), 3);
+			foreach (var (sensor, levels) in new (SensorBaseVM, string)[] { (temperature, "000005 858C96786E"), (first, "000003 5C646E"), (second, "000004 5C463C5C") })
+			{
+				sensor.ProcessSetting(b, 0, new byte[4]);
+				sensor.ProcessData(b, 0, Convert.FromHexString(levels.Replace(" ", "")));
+			}
+			new TemperatureScriptAlert { MinTemperature = 21, MaxTemperature = 23, MinPeriod = TimeSpan.FromMinutes(1) }.Excecute(b);
+			new HumidityScriptAlert { MinHumidity = 35, MaxHumidity = 37, MinPeriod = TimeSpan.FromMinutes(1) }.Excecute(b);
+
+			string Shown(float value, string unit, string colour) => "<font color=\"" + colour + "\">" + value.ToString(unit == " %" ? "00.00" : "00.0") + unit + "</font>";
+			Assert.Equal(new[] { Shown(150 * 0.3125f - 19.6875f, " °C", "Red"), Shown(110 * 0.3125f - 19.6875f, " °C", "Blue") },
+				b.Alerts.OfType<TemperatureScriptAlert.CAlert>().Select(a => a.ShortDescription));
+			Assert.Equal(new[] { Shown(110 / 255f * 100, " %", "Red"), Shown(60 / 255f * 100, " %", "Blue") },
+				b.Alerts.OfType<HumidityScriptAlert.CAlert>().Select(a => a.ShortDescription));
+		}
+
+		[Fact]
 		public void Value_axis_is_centred_on_the_series_with_half_the_spread_as_margin()
 		{
 			(double, double) Centre(params double[] ys)

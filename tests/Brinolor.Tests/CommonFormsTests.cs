@@ -46,6 +46,21 @@ namespace Brinolor.Tests
 		}
 
 		[Fact]
+		public void CalibrationText_ReadsTheReadingInTheCultureItIsWrittenIn()
+		{
+			var before = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = Pl;
+			try
+			{
+				Assert.Equal( 0.75f, new Brinolor.Scanner.GUI.Converters.CalibrationTxtConverter( ).Convert( 1.5f, typeof( string ), "0.5", Pl ) );
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = before;
+			}
+		}
+
+		[Fact]
 		public void TimeConverters_ConvertBothWays()
 		{
 			var utc = new DateTime( 2020, 6, 1, 12, 0, 0, DateTimeKind.Utc );

@@ -42,7 +42,7 @@ namespace Brinolor.Tests
 			var data = Directory.CreateTempSubdirectory("brinolor-data").FullName;
 			try
 			{
-				var s = Steps(HostRun.Run(ToDetails + "#\ntype tbMax 25\nwait 4\n#\ntype tbMinPeriod 4\nwait 4\n#\nquit\n", dataFolder: data));
+				var s = Steps(HostRun.Run(ToDetails + "#\ntype tbMax 25\nwait 4\n#\ntype tbMinPeriod 4\nwait 4\n#\ntype tbMin 30\nwait 2\nquit\n", dataFolder: data));
 				Assert.Contains("Y=23", Screen(s[0]));
 				Assert.Contains("25.9°C | 2.9°C above | 29 minutes ago | 5 minutes", Screen(s[0]));
 				Assert.Contains("Y=25", Screen(s[1]));
@@ -50,9 +50,12 @@ namespace Brinolor.Tests
 				Assert.DoesNotContain("°C above", Screen(s[2]));
 				Assert.Contains("18.4°C | 2.6°C below", Screen(s[2]));
 
-				var restarted = HostRun.Run(ToDetails + "show\nquit\n", dataFolder: data);
+				// Limits 25..25 now: the alerts listed are below ones.
+				var restarted = HostRun.Run(ToDetails.Replace("2.6°C below", "°C below") + "show\nquit\n", dataFolder: data);
 				var screen = Screen(restarted);
 				Assert.Contains("tbMax: 25", screen);
+				// A minimum above the maximum was stored as the maximum, as its field showed.
+				Assert.Contains("tbMin: 25", screen);
 				Assert.Contains("tbMinPeriod: 4", screen);
 				Assert.DoesNotContain("°C above", screen);
 			}

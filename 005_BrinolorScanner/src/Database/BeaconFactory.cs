@@ -216,7 +216,8 @@ namespace Brinolor.Scanner.Database
 		{
 			try
 			{
-				DBConn.Update(sender);
+				lock (sqlLock)
+					DBConn.Update(sender);
 			}
 			catch (Exception exc)
 			{

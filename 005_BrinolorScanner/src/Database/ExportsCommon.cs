@@ -79,8 +79,8 @@ namespace Brinolor.Scanner.Database
 						var entry = new ZipEntry(file.Name);
 						zos.PutNextEntry(entry);
 
-						var stream = await file.OpenAsync(PCLStorage.FileAccess.Read);
-						await stream.CopyToAsync(zos);
+						using (var stream = await file.OpenAsync(PCLStorage.FileAccess.Read))
+							await stream.CopyToAsync(zos);
 						zos.CloseEntry();
 					}
 					// Keeps the MemoryStream open after the zip stream is disposed, since its

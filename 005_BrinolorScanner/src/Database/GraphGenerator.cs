@@ -77,9 +77,6 @@ namespace Brinolor.Scanner.Database
 
 
             }
-            // This runs after the switch, so every series ends up green whatever colour the sensor
-            // type picked above.
-            l_ToReturn.Color = OxyPlot.OxyColors.Green;
 
             
             //Add values now
@@ -124,7 +121,7 @@ namespace Brinolor.Scanner.Database
                 l_LastDate = DateTimeAxis.ToDateTime(l_Series.Points.Last().X);
             }
             
-            //Go through and add the points if the current reading date is not older than the last added
+            //Go through and add the points if the current reading date is newer than the last added
             foreach (var l_Item in t_Sensor.Readings)
             {
                 if (l_Item is ISensorItem_DateValue)
@@ -133,7 +130,7 @@ namespace Brinolor.Scanner.Database
                     var l_ItemDate = l_ItemDateValue.Date.ToUniversalTime();
                     
                     //Only do the added points
-                    if(l_ItemDate < l_LastDate)
+                    if(l_ItemDate <= l_LastDate)
                     {
                         continue;
                     }

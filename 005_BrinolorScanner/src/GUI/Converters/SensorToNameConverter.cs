@@ -21,9 +21,8 @@ namespace Brinolor.Scanner.GUI.Converters
                 }
                 catch (Exception ex)
                 {
-                    // On failure returns a string array rather than a string, unlike the success
-                    // path.
-                    return new string[] { ex.Message };
+                    // On failure the message is shown instead of the name.
+                    return ex.Message;
                 }
             }
 

@@ -143,8 +143,10 @@ namespace Brinolor.Scanner.GUI.Pages
 
 		public void Dispose()
 		{
+			App.evCurrentThemeChanged -= App_evCurrentThemeChanged;
 			if (null != VM)
 			{
+				VM.Beacon.PropertyChanged -= Beacon_PropertyChanged;
 				(VM.Beacon as BrinolorBeacon_v0_VM).Alerts.CollectionChanged -= Alerts_CollectionChanged;
 			}
 		}

@@ -30,6 +30,7 @@ namespace Brinolor.Scanner.GUI.Pages
 
         public void Dispose()
         {
+            App.evCurrentThemeChanged -= App_evCurrentThemeChanged;
             if (VM != null)
             {
                 VM.Beacon.PropertyChanged -= Beacon_PropertyChanged;
@@ -135,50 +136,64 @@ namespace Brinolor.Scanner.GUI.Pages
             });
 
             // Readings are rebuilt on a background continuation after a 500 ms pause, so only the
-            // final main-thread block touches the list control and the "no readings" label.
+            // final main-thread block touches the list control and the "no readings" label. Two
+            // rebuilds take turns on the list, and the main-thread block waits for the one running.
             Task.Delay(500).ContinueWith(qa =>
             {
-                if (dpSensors.SelectedIndex == -1)
+                lock (VM.Readings)
+                try
                 {
+                    if (dpSensors.SelectedIndex == -1)
+                    {
+                        VM.Readings.Clear();
+                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() => VM.IsRecreating = false);
+                        return;
+                    }
+
+                    // The picker index matches SensorsWW because the picker names were built from
+                    // SensorsWW in the same order.
+                    var tmpCurrentSensor = (VM.Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).SensorsWW[dpSensors.SelectedIndex];
+
+                    // Change notifications stay off while the list is cleared and refilled, and are
+                    // turned back on only on the main thread.
+                    VM.Readings.SupressNotification = true;
+
                     VM.Readings.Clear();
-                    return;
+                    foreach (var q in tmpCurrentSensor.Readings)
+                    {
+                        var tmpDS_R = q as Brinolor.BeaconsLib.Sensors.SensorDataBaseVM;
+                        var tmpList = new Models.Pages.ReadingsPageVM.DSReadingVM();
+
+                        // A reading is marked as an alert when any alert's Readings contains it. The
+                        // row colour converter uses this flag.
+                        tmpList.HasAlert = (VM.Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).Alerts.FirstOrDefault(w => w.Readings.Contains(tmpDS_R)) != null;
+                        tmpList.Reading = tmpDS_R;
+                        tmpList.Unit = tmpCurrentSensor.ValueUnit;
+
+                        // Inserting at the front reverses the sensor's order, so its last reading
+                        // appears at the top.
+                        VM.Readings.Insert(0, tmpList);
+                    }
+
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                    {
+                        lock (VM.Readings)
+                        {
+                            VM.Readings.SupressNotification = false;
+
+                            dgReadings.ItemsSource = VM.Readings;
+                            lbNoReadings.IsVisible = VM.Readings.Count == 0;
+                            // Exactly one of the list and the "no readings" label is visible.
+                            dgReadings.IsVisible = !lbNoReadings.IsVisible;
+                            VM.IsRecreating = false;
+                        }
+                    });
                 }
-
-                // The picker index matches SensorsWW because the picker names were built from
-                // SensorsWW in the same order.
-                var tmpCurrentSensor = (VM.Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).SensorsWW[dpSensors.SelectedIndex];
-
-                // Change notifications stay off while the list is cleared and refilled, and are
-                // turned back on only on the main thread.
-                VM.Readings.SupressNotification = true;
-
-                VM.Readings.Clear();
-                foreach (var q in tmpCurrentSensor.Readings)
+                catch (Exception e)
                 {
-                    var tmpDS_R = q as Brinolor.BeaconsLib.Sensors.SensorDataBaseVM;
-                    var tmpList = new Models.Pages.ReadingsPageVM.DSReadingVM();
-
-                    // A reading is marked as an alert when any alert's Readings contains it. The
-                    // row colour converter uses this flag.
-                    tmpList.HasAlert = (VM.Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).Alerts.FirstOrDefault(w => w.Readings.Contains(tmpDS_R)) != null;
-                    tmpList.Reading = tmpDS_R;
-                    tmpList.Unit = tmpCurrentSensor.ValueUnit;
-
-                    // Inserting at the front reverses the sensor's order, so its last reading
-                    // appears at the top.
-                    VM.Readings.Insert(0, tmpList);
+                    Serilog.Log.Error(e, "Readings rebuild error");
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() => VM.IsRecreating = false);
                 }
-
-                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
-                {
-                    VM.Readings.SupressNotification = false;
-
-                    dgReadings.ItemsSource = VM.Readings;
-                    lbNoReadings.IsVisible = VM.Readings.Count == 0;
-                    // Exactly one of the list and the "no readings" label is visible.
-                    dgReadings.IsVisible = !lbNoReadings.IsVisible;
-                    VM.IsRecreating = false;
-                });
             });
         }
     }

@@ -79,6 +79,9 @@ namespace Brinolor.Scanner.GUI.Pages
                 slAlerts.VerticalOptions = LayoutOptions.End;
                 slFunctions.VerticalOptions = LayoutOptions.End;
                 slFunctions.HorizontalOptions = LayoutOptions.Start;
+                // Both are removed first, so coming back to landscape does not add them twice.
+                grToolbar.Children.Remove(slFunctions);
+                grToolbar.Children.Remove(slAlerts);
                 grToolbar.Children.Add(slFunctions, 0, 0);
                 grToolbar.Children.Add(slAlerts, 1, 0);
             }
@@ -410,7 +413,8 @@ namespace Brinolor.Scanner.GUI.Pages
 
         private async void btDownload_Clicked(object sender, EventArgs e)
         {
-            foreach (var item in VM.FiltredBeacons)
+            // A copy, since scanning and sorting change the list during the pauses below.
+            foreach (var item in VM.FiltredBeacons.ToArray())
             {
                 // Pokud neni Naplnen seznam ConectionStack a data nejde v procesu zjistovani, zjisti data
                 if ((item as BrinolorBeacon_v0_VM).ConnectionStack.IsEmpty)

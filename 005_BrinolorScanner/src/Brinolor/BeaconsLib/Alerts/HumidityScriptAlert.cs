@@ -198,6 +198,10 @@ namespace Brinolor.BeaconsLib.Alerts
                                 xAlerts.Add(xAlert);
                         }
                         xErrors.Clear();
+                        // The next sensor starts with no episode open.
+                        xReadings.Clear();
+                        xLarger_StartDateErr_f = null;
+                        xBelow_StartDateErr_f = null;
                     }
                 }
             }
@@ -232,7 +236,7 @@ namespace Brinolor.BeaconsLib.Alerts
                 End = xLast,
                 Period = xLast - xStart,
 
-                ShortDescription = "<font color=\"Blue\">" + errs.Max(q => q.Value).ToString("00.00") + " %</color>",
+                ShortDescription = "<font color=\"Blue\">" + errs.Min(q => q.Value).ToString("00.00") + " %</font>",
 
                 Max = errs.Max(q => q.Value),
                 Min = errs.Min(q => q.Value),
@@ -268,7 +272,7 @@ namespace Brinolor.BeaconsLib.Alerts
                 End = xLast,
                 Period = xLast - xStart,
 
-                ShortDescription = "<font color=\"Red\">" + errs.Min(q => q.Value).ToString("00.00") + " %</color>",
+                ShortDescription = "<font color=\"Red\">" + errs.Max(q => q.Value).ToString("00.00") + " %</font>",
 
                 Max = errs.Max(q => q.Value),
                 Min = errs.Min(q => q.Value),

@@ -258,7 +258,7 @@ namespace Brinolor.BeaconsLib.Alerts
                 End = lp_End,
                 Period = lp_Period,
                 ShortDescription =
-                    "<font color=\"Blue\">" + errs.Max(q => q.Value).ToString("00.0") + " °C</color>",
+                    "<font color=\"Blue\">" + errs.Min(q => q.Value).ToString("00.0") + " °C</font>",
 
                 Delta = (Single)t_f_Range - errs.Min(q => q.Value),
 
@@ -295,7 +295,7 @@ namespace Brinolor.BeaconsLib.Alerts
                 Start = lp_Start,
                 End = lp_End,
                 Period = lp_Period,
-                ShortDescription = "<font color=\"Red\">" + errs.Min(q => q.Value).ToString("00.0") + " °C</color>",
+                ShortDescription = "<font color=\"Red\">" + errs.Max(q => q.Value).ToString("00.0") + " °C</font>",
 
                 Delta = errs.Max(q => q.Value) - (Single)t_f_Range,
 

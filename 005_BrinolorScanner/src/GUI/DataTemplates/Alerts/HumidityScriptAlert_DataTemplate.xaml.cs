@@ -81,12 +81,12 @@ namespace Brinolor.Scanner.GUI.DataTemplates.Alerts
                 }
                 alert.MaxHumidity = max;
 
-                // Both limits are already stored. A reversed range only overwrites the edited
-                // field's text and skips the rebuild.
+                // A reversed range sets the edited limit, field and value, to the other one and
+                // skips the rebuild.
                 if (min > max)
                 {
-                    if (sender == tbMin) tbMin.Text = tbMax.Text;
-                    else tbMax.Text = tbMin.Text;
+                    if (sender == tbMin) { tbMin.Text = tbMax.Text; alert.MinHumidity = max; }
+                    else { tbMax.Text = tbMin.Text; alert.MaxHumidity = min; }
                 }else if (alert != null) (alert.Beacon as BrinolorBeacon_v0_VM).RecreateAlerts(alert);
             }
         }

@@ -94,14 +94,20 @@ namespace Brinolor.Scanner.GUI.DataTemplates.Alerts
                     return;
                 }
                 alert.MaxTemperature = max;
-                // An inverted range is stored anyway; the edited field is reset to the other limit
-                // and alerts are not rebuilt.
+                // An inverted range sets the edited limit, field and value, to the other one and
+                // alerts are not rebuilt.
                 if(min > max)
                 {
                     if(sender == tbMin)
+                    {
                         tbMin.Text = tbMax.Text;
+                        alert.MinTemperature = max;
+                    }
                     else
+                    {
                         tbMax.Text = tbMin.Text;
+                        alert.MaxTemperature = min;
+                    }
                 }
                 else
                 {

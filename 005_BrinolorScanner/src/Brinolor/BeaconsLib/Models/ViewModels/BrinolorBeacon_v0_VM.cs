@@ -137,12 +137,13 @@ namespace Brinolor.BeaconsLib.Models.ViewModels
             // Set before the delayed work starts so the UI sees processing at once. It is reset
             // only after the scripts have run, 100 ms or more later.
             AlertsProcessing = true;
-            // The continuation runs on a thread-pool thread, not the main thread. Collection
-            // changes and property notifications raised here therefore arrive off the UI thread.
+            // The scripts run on the main thread, one rebuild after another, so the bound
+            // collections and properties change where the UI reads them.
             Task
                 .Delay(100)
                 .ContinueWith(q =>
                 {
+                    Device.BeginInvokeOnMainThread(() =>
                     {
                         // Notifications stay suppressed while alerts are rebuilt. The single
                         // RaisePropertyChanged afterwards replaces one event per added or removed
@@ -154,8 +155,7 @@ namespace Brinolor.BeaconsLib.Models.ViewModels
 
                             Alerts.Clear();
                             // One failing script aborts the remaining scripts in the loop, but the
-                            // flags below are still reset. A failure in the single-script branch
-                            // is not caught, so the flags stay as they were.
+                            // flags below are still reset.
                             try
                             {
                                 foreach (var tmp_Script in AlertsScripts)
@@ -170,18 +170,23 @@ namespace Brinolor.BeaconsLib.Models.ViewModels
                         {
                             // Budou vytvořeny nebo aktualizovány alerty pouze pro jeden ovladač
                             Alerts.RemoveWhere(x => x.Script == t_Script);
-                            t_Script.Excecute(this);
+                            try
+                            {
+                                t_Script.Excecute(this);
+                            }
+                            catch (Exception e)
+                            {
+                                Serilog.Log.Error(e, "Alerts compute error");
+                            }
                         }
 
-                        // If a script throws in the single-script branch, this line is never
-                        // reached and notifications stay suppressed.
                         Alerts.SupressNotification = false;
                         RaisePropertyChanged(nameof(Alerts));
                         AlertsProcessing = false;
                         // Stays true from the first completed run onward; nothing shown here
                         // resets it.
                         AlertsComputed = true;
-                    }
+                    });
                 });
         }
 

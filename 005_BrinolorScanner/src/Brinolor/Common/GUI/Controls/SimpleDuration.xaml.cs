@@ -34,7 +34,14 @@ namespace Brinolor.Common.GUI.Controls
             }
             sd.BlockNotify = false;
         }
-        public TimeSpan Duration { get; set; }
+        public static readonly BindableProperty DurationProperty =
+            BindableProperty.Create(nameof(Duration), typeof(TimeSpan), typeof(SimpleDuration), TimeSpan.Zero, BindingMode.TwoWay, propertyChanged: OnDurationPropertyChanged);
+
+        public TimeSpan Duration
+        {
+            get { return (TimeSpan)GetValue(DurationProperty); }
+            set { SetValue(DurationProperty, value); }
+        }
 
         private void tbValue_Completed(object sender, EventArgs e)
         {
