@@ -29,7 +29,7 @@ namespace Brinolor
 			double day_fraction = t_Period % 1f;
 			int fraction = (int) ( t_f_Scale * day_fraction );
 
-			return (float) ( t_Period - day_fraction + (float) fraction / 100f );
+			return (float) ( t_Period - day_fraction + fraction / 100f );
 		}
 	}
 
