@@ -293,9 +293,8 @@ namespace Brinolor.BeaconsLib.Sensors.BPW34S
                 var t_Bytes = new byte[2];
 
                 t_Bytes[0] = (byte)0;
-                var t_b = SetValue(t_f_Value);
 
-                t_Bytes[1] = t_b;
+                t_Bytes[1] = SetValue(t_f_Value);
                 return t_Bytes;
             }
 
