@@ -292,7 +292,7 @@ namespace Brinolor.BeaconsLib.Sensors.BPW34S
             {
                 var t_Bytes = new byte[2];
 
-                t_Bytes[0] = (byte)0;
+                t_Bytes[0] = 0;
 
                 t_Bytes[1] = SetValue(t_f_Value);
                 return t_Bytes;

@@ -138,7 +138,7 @@ namespace Brinolor.BeaconsLib.Sensors.HDC1010
         {
             // The byte spans 0 to 100 percent, so 255 gives 100, 128 gives about 50.2 and 0 gives
             // 0.
-            return ((float)t_Byte1 / 255f) * 100;
+            return (t_Byte1 / 255f) * 100;
         }
         private static byte SetValue(float t_f_Value)
         {

@@ -237,7 +237,7 @@ namespace Brinolor.BeaconsLib.Sensors.HDC1010
             /// <summary>
             /// Periodic task interval.
             /// </summary>
-            [BeaconSettingPropertyAttribute((Byte)2)]
+            [BeaconSettingPropertyAttribute(2)]
             public TimeSpan Interval
             {
                 // Interval is stored on the beacon's shared setting, so setting it changes the
@@ -283,7 +283,7 @@ namespace Brinolor.BeaconsLib.Sensors.HDC1010
                 // scale as readings.
                 return new byte[2]
                 {
-                    (byte)0,
+                    0,
                     SetValue(t_f_Value)
                 };
             }
@@ -301,7 +301,7 @@ namespace Brinolor.BeaconsLib.Sensors.HDC1010
                 {
                     return new byte[2]
                     {
-                        (byte)0,
+                        0,
                         (byte)t_n_Value
                     };
                 }
@@ -309,7 +309,7 @@ namespace Brinolor.BeaconsLib.Sensors.HDC1010
                 {
                     return new byte[2]
                     {
-                        (byte)1,
+                        1,
                         (byte)(t_n_Value*(-1))
                     };
                 }

@@ -231,7 +231,7 @@ namespace Brinolor.BeaconsLib.Sensors.LIS2DH
                 // The first byte is always 0; the second holds the limit in tenths of m/s².
                 return new byte[2]
                 {
-                    (byte)0,
+                    0,
                     SetValue(t_f_Value)
                 };
             }
@@ -249,7 +249,7 @@ namespace Brinolor.BeaconsLib.Sensors.LIS2DH
                 {
                     return new byte[2]
                     {
-                        (byte)0,
+                        0,
                         (byte)t_n_Value
                     };
                 }
@@ -257,7 +257,7 @@ namespace Brinolor.BeaconsLib.Sensors.LIS2DH
                 {
                     return new byte[2]
                     {
-                        (byte)1,
+                        1,
                         (byte)(t_n_Value*(-1))
                     };
                 }

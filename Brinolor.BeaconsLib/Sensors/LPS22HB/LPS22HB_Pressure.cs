@@ -232,7 +232,7 @@ namespace Brinolor.BeaconsLib.Sensors.LPS22HB
                 // The first byte is always 0; the second holds the limit in the reading scale.
                 return new byte[2]
                 {
-                    (byte)0,
+                    0,
                     SetValue(t_f_Value)
                 };
             }
@@ -250,7 +250,7 @@ namespace Brinolor.BeaconsLib.Sensors.LPS22HB
                 {
                     return new byte[2]
                     {
-                        (byte)0,
+                        0,
                         (byte)t_n_Value
                     };
                 }
@@ -258,7 +258,7 @@ namespace Brinolor.BeaconsLib.Sensors.LPS22HB
                 {
                     return new byte[2]
                     {
-                        (byte)1,
+                        1,
                         (byte)(t_n_Value*(-1))
                     };
                 }

@@ -120,7 +120,7 @@ namespace Brinolor.BeaconsLib.Sensors.SHT20
         {
             // The 16-bit raw value is scaled into -46.85 to 128.87 °C, so raw 0x6666 (26214) gives
             // about 23.44 °C.
-            return (float)(((float)((t_Byte1 << 8) + t_Byte2) / Math.Pow(2, 16)) * 175.72 - 46.85);
+            return (float)((((t_Byte1 << 8) + t_Byte2) / Math.Pow(2, 16)) * 175.72 - 46.85);
         }
 
         public class CSetting : BaseViewModel
