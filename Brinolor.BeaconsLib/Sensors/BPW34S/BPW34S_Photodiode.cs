@@ -150,8 +150,8 @@ namespace Brinolor.BeaconsLib.Sensors.BPW34S
         /// </summary>
         private static float GetValue(byte t_Byte1)
         {
-            var t_ = (float)t_Byte1;
-            return 13.2f * (float)Math.Exp(0.00058f * t_) * t_;
+            var t_f_Byte = (float)t_Byte1;
+            return 13.2f * (float)Math.Exp(0.00058f * t_f_Byte) * t_f_Byte;
         }
 
         /// <summary>
@@ -160,10 +160,10 @@ namespace Brinolor.BeaconsLib.Sensors.BPW34S
         /// </summary>
         private static byte SetValue(float t_f_Value)
         {
-            byte t_b = 0;
-            while (t_b < 255 && GetValue((byte)(t_b + 1)) <= t_f_Value)
-                t_b++;
-            return t_b;
+            byte t_Byte = 0;
+            while (t_Byte < 255 && GetValue((byte)(t_Byte + 1)) <= t_f_Value)
+                t_Byte++;
+            return t_Byte;
         }
 
         #endregion static methods

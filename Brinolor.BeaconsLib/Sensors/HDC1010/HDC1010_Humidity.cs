@@ -91,19 +91,19 @@ namespace Brinolor.BeaconsLib.Sensors.HDC1010
 
                 while (l_n_Bytes > 0)
                 {
-                    float l_t = GetValue(t_Data[t_n_Offset]);
+                    float l_f_Value = GetValue(t_Data[t_n_Offset]);
                     // The newest reading is the last byte and is stamped now; each earlier byte is
                     // one interval older.
                     var l_Date = l_Now - TimeSpan.FromMilliseconds((l_n_Bytes - 1) * l_Interval.TotalMilliseconds);
                     // A zero that directly follows a reading above 90 % is replaced by that
                     // previous value. The same test on the next byte then also carries it forward
                     // through a run of zeros.
-                    if (l_Readings.Count > 0 && l_Readings.Last().Value > 90 && l_t == 0)
+                    if (l_Readings.Count > 0 && l_Readings.Last().Value > 90 && l_f_Value == 0)
                     {
-                        l_t = l_Readings.Last().Value;
+                        l_f_Value = l_Readings.Last().Value;
                     }
 
-                    l_Readings.Add(new CItem(l_Date, l_t));
+                    l_Readings.Add(new CItem(l_Date, l_f_Value));
                     t_n_Offset++;
                     l_n_Bytes--;
                 }

@@ -86,11 +86,11 @@ namespace Brinolor.BeaconsLib.Sensors.SHT20
 
                 while (l_n_Count > 0)
                 {
-                    float l_t = GetTemperature(t_Data[t_n_Offset], t_Data[t_n_Offset + 1]);
+                    float l_f_Value = GetTemperature(t_Data[t_n_Offset], t_Data[t_n_Offset + 1]);
                     // Each pair is stamped one interval earlier than the next, so the last pair
                     // gets the current time.
                     var l_Date = l_Now - TimeSpan.FromMilliseconds((l_n_Count - 1) * Setting.Interval.TotalMilliseconds);
-                    l_Readings.Add(new CItem(l_Date, l_t));
+                    l_Readings.Add(new CItem(l_Date, l_f_Value));
                     t_n_Offset += 2;
                     l_n_Count--;
                 }

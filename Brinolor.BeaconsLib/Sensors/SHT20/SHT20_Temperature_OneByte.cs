@@ -95,12 +95,12 @@ namespace Brinolor.BeaconsLib.Sensors.SHT20
 
                 while (l_n_Bytes > 0)
                 {
-                    float l_t = GetTemperature(t_Data[t_n_Offset]);
+                    float l_f_Value = GetTemperature(t_Data[t_n_Offset]);
                     // The last byte is the newest reading and is stamped now; each earlier one is
                     // one interval older. With 3 bytes and a 60 s interval the stamps are now-120
                     // s, now-60 s and now.
                     var l_Date = l_Now - TimeSpan.FromMilliseconds((l_n_Bytes - 1) * l_Interval.TotalMilliseconds);
-                    l_Readings.Add(new CItem(l_Date, l_t));
+                    l_Readings.Add(new CItem(l_Date, l_f_Value));
                     t_n_Offset++;
                     l_n_Bytes--;
                 }
