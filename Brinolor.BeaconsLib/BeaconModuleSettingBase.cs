@@ -101,8 +101,7 @@ namespace Brinolor.BeaconsLib
             {
                 TimeSpan p = (TimeSpan)(object)t_Field;
                 TimeSpan f = (TimeSpan)(object)t_Value;
-                bool ff = p.TotalMilliseconds == f.TotalMilliseconds;
-                if (ff==true) return;
+                if (p.TotalMilliseconds == f.TotalMilliseconds) return;
             }
             // An equal value returns early, so nothing is queued and no event is raised.
             if (Equals(t_Field, t_Value)) return;
@@ -111,11 +110,9 @@ namespace Brinolor.BeaconsLib
             // or raised, which fits loading values read from the beacon.
             if (SupressNotification) return;            
 
-            byte[] buf = t_BeaconValue;
-
             // Module 1 is labelled "Device"; any other module must match a sensor ID on the
             // beacon, or FirstOrDefault returns null and GetType throws.
-            mBeacon.AddPendingSetting(new ChangeSettingVM(mModuleID,PropertiesIDs[t_lp_PropertyName], buf, mModuleID == 1 ? "Device" : mBeacon.Sensors.FirstOrDefault(q => q.ID == mModuleID).GetType().Name, t_lp_PropertyName));
+            mBeacon.AddPendingSetting(new ChangeSettingVM(mModuleID,PropertiesIDs[t_lp_PropertyName], t_BeaconValue, mModuleID == 1 ? "Device" : mBeacon.Sensors.FirstOrDefault(q => q.ID == mModuleID).GetType().Name, t_lp_PropertyName));
 
 
 

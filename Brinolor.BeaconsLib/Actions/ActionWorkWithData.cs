@@ -416,8 +416,7 @@ namespace Brinolor.BeaconsLib.Actions
         /// </summary>
         protected override void OnAllDataReaded()
         {
-            var lnPos = 0;
-            mBeacon.UpdateSensorsData(mBuffer, lnPos);
+            mBeacon.UpdateSensorsData(mBuffer, 0);
         }
 
         public override byte TriggerID

@@ -160,8 +160,7 @@ namespace Brinolor.BeaconsLib.Beacons
 
             // Capacity over summed draw, in hours, is turned into days and scaled by battery
             // percent. Example: sum 1, level 50 gives 950/1/24*50/100, about 19.8 days.
-            var Avg = BatteryCapacity / i_Sum / 24 * BatteryLvl/100;
-            return TimeSpan.FromDays(Avg);
+            return TimeSpan.FromDays(BatteryCapacity / i_Sum / 24 * BatteryLvl/100);
         }
 
         public override int ProcessSetting(byte[] t_Buffer, int t_n_Offset)
@@ -203,7 +202,7 @@ namespace Brinolor.BeaconsLib.Beacons
 
             int t_n_RetVal = 0;
 
-            var t_n_RecordIndex = (int)t_n_Offset;
+            var t_n_RecordIndex = t_n_Offset;
             for (int t_n_MpIndex = 1; t_n_MpIndex <= t_n_MpCount; t_n_MpIndex++)
             {
                 // Each record is big-endian package count * BytesPerPackage plus a trailing byte
@@ -257,8 +256,7 @@ namespace Brinolor.BeaconsLib.Beacons
             var SensorsON = ((CBeaconSetting)BeaconSetting).SensorsON;
             // Subtraction binds tighter than shift, so ID n uses bit 10-n. Example: ID 3 uses bit
             // 7 (0x80).
-            var t_b = (SensorsON & (1 << 10 - t_n_Id)) != 0;
-            return t_b;
+            return (SensorsON & (1 << 10 - t_n_Id)) != 0;
         }
 
         public void SetSensorOn(int t_n_Id, bool t_bl_On)
@@ -271,13 +269,11 @@ namespace Brinolor.BeaconsLib.Beacons
 
             if (t_bl_On)
             {
-                var n = (byte)(SensorsON | (1 << ID));
-                ((CBeaconSetting)BeaconSetting).SensorsON = n;
+                ((CBeaconSetting)BeaconSetting).SensorsON = (byte)(SensorsON | (1 << ID));
             }
             else
             {
-                var n = (byte)(SensorsON & ~(1 << ID));
-                ((CBeaconSetting)BeaconSetting).SensorsON = n;
+                ((CBeaconSetting)BeaconSetting).SensorsON = (byte)(SensorsON & ~(1 << ID));
             }
         }
         #endregion methods
@@ -420,7 +416,7 @@ namespace Brinolor.BeaconsLib.Beacons
                 }
 
                 var t_b_Value = new byte[2];
-                t_b_Value[0] = (byte)(t_n_Value);
+                t_b_Value[0] = t_n_Value;
                 t_b_Value[1] = 0;
                 return t_b_Value;
             }
@@ -431,8 +427,7 @@ namespace Brinolor.BeaconsLib.Beacons
                     throw new Exception("Incorrect txPower value : " + t_Bytes);
                 }
 
-                var buffer = (byte)t_Bytes;
-                return buffer;
+                return t_Bytes;
             }
 
             public static byte[] toAdvInterval(TimeSpan t_n_Value)
@@ -452,8 +447,7 @@ namespace Brinolor.BeaconsLib.Beacons
             }
             public static TimeSpan fromAdvInterval(byte t_Byte)
             {
-                var t_n_Ms = t_Byte * 25;
-                return TimeSpan.FromMilliseconds(t_n_Ms);
+                return TimeSpan.FromMilliseconds(t_Byte * 25);
             }
 
             public static byte[] toPeriodicTask(TimeSpan t_n_Value)
@@ -469,15 +463,14 @@ namespace Brinolor.BeaconsLib.Beacons
                 var t_b_p = BitConverter.GetBytes((ushort)t_n_Seconds);
 
                 var t_b_Value = new byte[2];
-                t_b_Value[0] = (byte)(t_b_p[1]);
-                t_b_Value[1] = (byte)(t_b_p[0]);
+                t_b_Value[0] = t_b_p[1];
+                t_b_Value[1] = t_b_p[0];
                 return t_b_Value;
             }
 
             public static TimeSpan fromPeriodicTask(byte[] t_Bytes)
             {
-                var d = (t_Bytes[0] << 8) + (t_Bytes[1] & 0xFF);
-                return TimeSpan.FromSeconds(d);
+                return TimeSpan.FromSeconds((t_Bytes[0] << 8) + (t_Bytes[1] & 0xFF));
             }
 
             public static byte[] toChannel(int t_n_Value)
@@ -501,16 +494,14 @@ namespace Brinolor.BeaconsLib.Beacons
                     throw new Exception("Incorrect Channel value : " + t_Bytes);
                 }
 
-                var buffer = (byte)(t_Bytes - 1);
-                return buffer;
+                return (byte)(t_Bytes - 1);
             }
 
             public static byte[] toDataCount(short t_n_Value)
             {
                 // Sent in hundreds with truncation. Example: 250 goes out as 2 and comes back as
                 // 200.
-                var t_x = (byte)(t_n_Value / 100);
-                return new byte[] { t_x, 0 };
+                return new byte[] { (byte)(t_n_Value / 100), 0 };
             }
             public static short fromDataCount(byte t_Bytes)
             {
