@@ -242,13 +242,13 @@ namespace Brinolor.BeaconsLib
 
             // Timeouts and GATT statuses 133 and 257 are retried up to ConnectRetreisMaxCount
             // times, each after RetryDelayTime; other errors fail at once.
-            Boolean IsRetryA = t_Args is ActionTimeoutErrorArgs;
-            if (!IsRetryA && t_Args is ActionGattErrorArgs)
+            Boolean IsRetry = t_Args is ActionTimeoutErrorArgs;
+            if (!IsRetry && t_Args is ActionGattErrorArgs)
             {
                 var n_GattArgs = t_Args as ActionGattErrorArgs;
-                IsRetryA = n_GattArgs.GattStatus == 133 || n_GattArgs.GattStatus == 257;
+                IsRetry = n_GattArgs.GattStatus == 133 || n_GattArgs.GattStatus == 257;
             }
-            if (IsRetryA && ConnectRetreisCount < ConnectRetreisMaxCount)
+            if (IsRetry && ConnectRetreisCount < ConnectRetreisMaxCount)
             {
                 ConnectRetreisCount++;
                 PartialError(null, t_Args);
@@ -499,9 +499,9 @@ namespace Brinolor.BeaconsLib
         #endregion
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
-        void OnCollectionChanged(NotifyCollectionChangedEventArgs t_a)
+        void OnCollectionChanged(NotifyCollectionChangedEventArgs t_Args)
         {
-            CollectionChanged?.Invoke(this, t_a);
+            CollectionChanged?.Invoke(this, t_Args);
         }
     }
     public class ActionErrorEventArgs : EventArgs

@@ -137,13 +137,13 @@ namespace Brinolor.BeaconsLib
             }
         }
 
-        public virtual void UpdateSensorsData(byte[] mBuffer, int offset)
+        public virtual void UpdateSensorsData(byte[] t_Buffer, int offset)
         {
             foreach (SensorBaseVM l_Sensor in Sensors)
             {
                 // Same chaining as for advertisements: each sensor consumes its part of the buffer
                 // and hands the next offset on.
-                offset = l_Sensor.ProcessData(this, offset, mBuffer);
+                offset = l_Sensor.ProcessData(this, offset, t_Buffer);
             }
             // Called once after every sensor has read its data, never per sensor.
             this.OnAllDataReaded();

@@ -95,7 +95,7 @@ namespace Brinolor.BeaconsLib.Beacons
             ConnectionStack.Push(new Disconnect(ConnectionStack, mManager.BleManager));
         }
 
-        public override void UpdateSensorsData(byte[] mBuffer, int offset)
+        public override void UpdateSensorsData(byte[] t_Buffer, int offset)
         {
             // Sensors are read in list order and only enabled ones use bytes, so the list order
             // has to match the data layout.
@@ -105,7 +105,7 @@ namespace Brinolor.BeaconsLib.Beacons
                 var t_Sensor = Sensors[i];
                 if (IsSensorOn(t_Sensor.ID))
                 {
-                    offset = t_Sensor.ProcessData(this, offset, mBuffer);
+                    offset = t_Sensor.ProcessData(this, offset, t_Buffer);
                 }
             }
 
@@ -420,14 +420,14 @@ namespace Brinolor.BeaconsLib.Beacons
                 t_b_Value[1] = 0;
                 return t_b_Value;
             }
-            public static byte fromTxPower(byte t_Bytes)
+            public static byte fromTxPower(byte t_Byte)
             {
-                if (t_Bytes < 0 || t_Bytes > 10)
+                if (t_Byte < 0 || t_Byte > 10)
                 {
-                    throw new Exception("Incorrect txPower value : " + t_Bytes);
+                    throw new Exception("Incorrect txPower value : " + t_Byte);
                 }
 
-                return t_Bytes;
+                return t_Byte;
             }
 
             public static byte[] toAdvInterval(TimeSpan t_n_Value)
@@ -487,14 +487,14 @@ namespace Brinolor.BeaconsLib.Beacons
                 t_b_Value[1] = 0;
                 return t_b_Value;
             }
-            public static byte fromChannel(byte t_Bytes)
+            public static byte fromChannel(byte t_Byte)
             {
-                if (t_Bytes < 1 || t_Bytes > 7)
+                if (t_Byte < 1 || t_Byte > 7)
                 {
-                    throw new Exception("Incorrect Channel value : " + t_Bytes);
+                    throw new Exception("Incorrect Channel value : " + t_Byte);
                 }
 
-                return (byte)(t_Bytes - 1);
+                return (byte)(t_Byte - 1);
             }
 
             public static byte[] toDataCount(short t_n_Value)
@@ -503,9 +503,9 @@ namespace Brinolor.BeaconsLib.Beacons
                 // 200.
                 return new byte[] { (byte)(t_n_Value / 100), 0 };
             }
-            public static short fromDataCount(byte t_Bytes)
+            public static short fromDataCount(byte t_Byte)
             {
-                return (short)(t_Bytes * 100);
+                return (short)(t_Byte * 100);
             }
 
             #endregion static methods
