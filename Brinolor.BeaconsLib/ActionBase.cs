@@ -169,7 +169,7 @@ namespace Brinolor.BeaconsLib
         public virtual void SuccessDisconnect()
         {
             // A completed disconnect is reported to the stack as a connection error with code 0.
-            mStack.ConnectionError(new ConnectStateErrorArgs(0));
+            mStack.ConnectionError(new ConnectStateErrorArgs(BluetoothProfileState.Disconnected));
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Brinolor.BeaconsLib.Actions
                 
                 var lnError = mManager.DiscoverServices(mBeacon.MacAddress);
                 
-                if (lnError != 0)
+                if (lnError != BrinolorBeaconsManager.NoError)
                 {
                     Error(new ActionNativeMethodCallErrorArgs("DiscoverServices", lnError));
                     return;
@@ -46,7 +46,7 @@ namespace Brinolor.BeaconsLib.Actions
         {
             //! NativeGattConstants.GATT_SUCCESS
 
-            if (t_n_Status == 0)
+            if (t_n_Status == BrinolorBeaconsManager.NoError)
             {
                 // A GATT success status alone is not enough; the device must also expose the
                 // Brinolor service.

@@ -55,7 +55,7 @@ namespace Brinolor.BeaconsLib.Actions
                                                                         ((BrinolorBeacon_v0) mBeacon).UUID_DataReceiver_Channel,
                                                                         true);
              
-                if (lnError != 0)
+                if (lnError != BrinolorBeaconsManager.NoError)
                 {
                     Error(new ActionNativeMethodCallErrorArgs("SetCharacteristicNotification", lnError));
                     return;
@@ -116,7 +116,7 @@ namespace Brinolor.BeaconsLib.Actions
         {
             if (string.Equals(t_lp_CharacteristicUUID, ((BrinolorBeacon_v0) mBeacon).UUID_DataReceiver_Control, StringComparison.CurrentCultureIgnoreCase))
             {
-                if (t_n_Status == 0)
+                if (t_n_Status == BrinolorBeaconsManager.NoError)
                 {
                     RecreateTimeoutTimer();
                     StartTimeout();
@@ -141,7 +141,7 @@ namespace Brinolor.BeaconsLib.Actions
                 StringComparison.CurrentCultureIgnoreCase))
             {
                 StopTimeout();
-                if (t_n_Status == 0)
+                if (t_n_Status == BrinolorBeaconsManager.NoError)
                 {
                     // The same descriptor write also confirms that notifications were switched off
                     // by CleanupConnection, and that ends the action.
@@ -160,7 +160,7 @@ namespace Brinolor.BeaconsLib.Actions
                     var ln = mManager.WriteCharacteristic(mBeacon.MacAddress,
                         ((BrinolorBeacon_v0) mBeacon).UUID_DataReceiver_Control, new[] { TriggerID });
 
-                    if (ln != 0)
+                    if (ln != BrinolorBeaconsManager.NoError)
                     {
                         DeviceAction = en_DeviceActions.Idle;
 
@@ -326,7 +326,7 @@ namespace Brinolor.BeaconsLib.Actions
             StartTimeout();
             var lnError = mManager.SetCharacteristicNotification(mBeacon.MacAddress, ((BrinolorBeacon_v0) mBeacon).UUID_DataReceiver_Channel, false);
 
-            if (lnError != 0)
+            if (lnError != BrinolorBeaconsManager.NoError)
             {
                 Error(new ActionNativeMethodCallErrorArgs("SetCharacteristicNotification", lnError));
             }

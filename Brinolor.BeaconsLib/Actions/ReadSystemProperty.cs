@@ -63,7 +63,7 @@ namespace Brinolor.BeaconsLib.Actions
         int n_Result = mManager.ReadSystemCharacteristic(
           mBeacon.MacAddress,
           PropertiesUUIDs[ PropertyID ] );
-        if ( n_Result != 0 )
+        if ( n_Result != BrinolorBeaconsManager.NoError )
         {
           Error( new ActionNativeMethodCallErrorArgs( "ReadSystemCharacteristic", n_Result ) );
           return;
@@ -80,7 +80,7 @@ namespace Brinolor.BeaconsLib.Actions
       if ( PropertiesUUIDs.Values.FirstOrDefault(
         q => string.Equals( t_lp_CharacteristicUUID, q, StringComparison.CurrentCultureIgnoreCase ) ) != null )
       {
-        if ( t_n_Status == 0 )
+        if ( t_n_Status == BrinolorBeaconsManager.NoError )
         {
           StopTimeout();
           // The value is stored under the property its UUID maps to.

@@ -43,7 +43,7 @@ namespace Brinolor.BeaconsLib.Actions
           mBeacon.MacAddress,
           ( mBeacon as Beacons.BrinolorBeacon_v0 ).UUID_SettingWriter,
           bytes.ToArray() );
-        if ( nResult != 0 )
+        if ( nResult != BrinolorBeaconsManager.NoError )
         {
           Error( new ActionNativeMethodCallErrorArgs( "WriteCharacteristic", nResult ) );
           return;
@@ -61,7 +61,7 @@ namespace Brinolor.BeaconsLib.Actions
         ( mBeacon as Beacons.BrinolorBeacon_v0 ).UUID_SettingWriter,
         StringComparison.CurrentCultureIgnoreCase ) )
       {
-        if ( t_n_Status == 0 )
+        if ( t_n_Status == BrinolorBeaconsManager.NoError )
         {
           Success();
           return;
