@@ -99,9 +99,9 @@ namespace Brinolor.BeaconsLib
             // TimeSpans are compared by total milliseconds before the general Equals check.
             if (t_Value is TimeSpan)
             {
-                TimeSpan p_Field = (TimeSpan)(object)t_Field;
-                TimeSpan p_Value = (TimeSpan)(object)t_Value;
-                if (p_Field.TotalMilliseconds == p_Value.TotalMilliseconds) return;
+                TimeSpan l_Field = (TimeSpan)(object)t_Field;
+                TimeSpan l_Value = (TimeSpan)(object)t_Value;
+                if (l_Field.TotalMilliseconds == l_Value.TotalMilliseconds) return;
             }
             // An equal value returns early, so nothing is queued and no event is raised.
             if (Equals(t_Field, t_Value)) return;
