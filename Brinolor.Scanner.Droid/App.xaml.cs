@@ -92,24 +92,24 @@ namespace Brinolor.Scanner
         /// </summary>
         public static void SetTheme(string t_lp_Name)
         {
-            Type lp_xyd_Theme = null;
+            Type lp_Theme = null;
 
             if (t_lp_Name == "Dark")
             {
-                lp_xyd_Theme = typeof(DarkThemeResourceDictionary);
+                lp_Theme = typeof(DarkThemeResourceDictionary);
             }
             else
             {
-                lp_xyd_Theme = typeof(LightThemeResourceDictionary);
+                lp_Theme = typeof(LightThemeResourceDictionary);
             }
 
 
             var current = Application.Current.Resources;
 
-            if (current.MergedWith != lp_xyd_Theme)
+            if (current.MergedWith != lp_Theme)
             {
 
-                current.MergedWith = lp_xyd_Theme;
+                current.MergedWith = lp_Theme;
             }
 
 

@@ -100,27 +100,27 @@ namespace Brinolor.Scanner.Database
 
 				// The cast assumes the beacon is a BrinolorBeacon_v0_VM; any other type throws and
 				// ends up in the false result.
-				var elIC = ((t_Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).Alerts).GroupBy(q => q.ScriptName);
-				foreach (var elI in elIC)
+				var alertGroups = ((t_Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).Alerts).GroupBy(q => q.ScriptName);
+				foreach (var alertGroup in alertGroups)
 				{
 					using (var textWriter = new System.IO.StringWriter())
 					{
 						textWriter.Write("sep=;\r\n");
 						var csv = new CsvHelper.CsvWriter(textWriter, new CsvConfiguration(CultureInfo.InvariantCulture) { Delimiter = ";" });
 						var writedHeader = false;
-						foreach (var single in elI)
+						foreach (var single in alertGroup)
 						{
 							if (single is TemperatureScriptAlert.CAlert)
 							{
-								var el = (single as TemperatureScriptAlert.CAlert);
+								var alert = (single as TemperatureScriptAlert.CAlert);
 								var tmp = new
 								{
-									Start = el.Start.ToString(df),
-									End = el.End.ToString(df),
-									Max = el.Max.ToString(nfi),
-									Min = el.Min.ToString(nfi),
-									Av = el.Avg.ToString(nfi),
-									Median = el.Median.ToString(nfi)
+									Start = alert.Start.ToString(df),
+									End = alert.End.ToString(df),
+									Max = alert.Max.ToString(nfi),
+									Min = alert.Min.ToString(nfi),
+									Av = alert.Avg.ToString(nfi),
+									Median = alert.Median.ToString(nfi)
 								};
 
 								if (!writedHeader)
@@ -134,15 +134,15 @@ namespace Brinolor.Scanner.Database
 							}
 							else if (single is HumidityScriptAlert.CAlert)
 							{
-								var el = (single as HumidityScriptAlert.CAlert);
+								var alert = (single as HumidityScriptAlert.CAlert);
 								var tmp = new
 								{
-									Start = el.Start.ToString(df),
-									End = el.End.ToString(df),
-									Max = el.Max.ToString(nfi),
-									Min = el.Min.ToString(nfi),
-									Av = el.Avg.ToString(nfi),
-									Median = el.Median.ToString(nfi)
+									Start = alert.Start.ToString(df),
+									End = alert.End.ToString(df),
+									Max = alert.Max.ToString(nfi),
+									Min = alert.Min.ToString(nfi),
+									Av = alert.Avg.ToString(nfi),
+									Median = alert.Median.ToString(nfi)
 								};
 
 								if (!writedHeader)
@@ -157,7 +157,7 @@ namespace Brinolor.Scanner.Database
 							else throw new NotImplementedException(single.GetType().ToString());
 						}
 						csv.Flush();
-						await ExportsCommon.SaveFile(t_Beacon, elI.Key + ".csv", textWriter.ToString());
+						await ExportsCommon.SaveFile(t_Beacon, alertGroup.Key + ".csv", textWriter.ToString());
 					}
 				}
 				return true;

@@ -104,15 +104,15 @@ namespace Brinolor.Scanner.Droid
 		{
 			var app = new Brinolor.Scanner.App();
 			app.MainPage = new ContentPage() { Content = new Grid() };
-			var b = new ActivityIndicator()
+			var spinner = new ActivityIndicator()
 			{
 				IsVisible = true,
 				IsRunning = true,
 				VerticalOptions = LayoutOptions.Start,
 				HorizontalOptions = LayoutOptions.Center
 			};
-			b.FadeTo(0.8, 8000, Easing.Linear);
-			((app.MainPage as ContentPage).Content as Grid).Children.Add(b, 0, 1);
+			spinner.FadeTo(0.8, 8000, Easing.Linear);
+			((app.MainPage as ContentPage).Content as Grid).Children.Add(spinner, 0, 1);
 			// The spinner page is shown before permissions are checked, so the user sees progress
 			// while the dialogs are pending.
 			LoadApplication(app);

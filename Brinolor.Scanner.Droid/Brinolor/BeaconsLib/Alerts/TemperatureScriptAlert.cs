@@ -48,13 +48,13 @@ namespace Brinolor.BeaconsLib.Alerts
 
 
             // Start dates of the open over-Max and below-Min runs; null means no run is open. With
-            // MinTemperature below MaxTemperature at most one is set, and EErrors and Readinges
+            // MinTemperature below MaxTemperature at most one is set, and lp_Errors and lp_Readings
             // hold that run's readings.
-            DateTime? lp_rMayyr = null;
-            DateTime? lp_rManyr = null;
+            DateTime? lp_MaxStartDate = null;
+            DateTime? lp_MinStartDate = null;
 
-            List<KeyValuePair<DateTime, Single>> EErrors = new List<KeyValuePair<DateTime, Single>>();
-            List<ISensorItem_DateValue> Readinges        = new List<ISensorItem_DateValue>();
+            List<KeyValuePair<DateTime, Single>> lp_Errors = new List<KeyValuePair<DateTime, Single>>();
+            List<ISensorItem_DateValue> lp_Readings        = new List<ISensorItem_DateValue>();
 
             foreach (SensorBaseVM lp_Sensor in t_Beacon.Sensors)
             {
@@ -71,69 +71,69 @@ namespace Brinolor.BeaconsLib.Alerts
 
 
                     // Every reading of a temperature sensor must implement ISensorItem_DateValue,
-                    // or t is null and t.Date throws.
-                    ISensorItem_DateValue t = lp_Reading as ISensorItem_DateValue;
+                    // or lp_DateValue is null and lp_DateValue.Date throws.
+                    ISensorItem_DateValue lp_DateValue = lp_Reading as ISensorItem_DateValue;
 
-                    DateTime td = t.Date;
+                    DateTime lp_Date = lp_DateValue.Date;
 
 
 
                     //  Wächst die Temperatursensorkurve über dem Max-Wert?
-                    if (t.Value> MaxTemperature)
+                    if (lp_DateValue.Value> MaxTemperature)
                     {
 
 
 
                         //  ==> Ja
-                        if (lp_rMayyr == null)
+                        if (lp_MaxStartDate == null)
                         {
                             //  Ist der erste Wert in der Kurve über dem Max-Wert. Den Beginn der Alert-Period setzen.
 
 
                             //  Wenn schon einmal ein Alert Festgestellt wurde, dann diesen werten.
-                            if (lp_rManyr != null)
+                            if (lp_MinStartDate != null)
                             { 
 
                                 // The reading jumps straight from below Min to above Max. The
                                 // below run is evaluated here because the buffers are cleared next
                                 // and its readings would be lost.
-                                CAlert lp_Alert = StopMinTemperatur(EErrors, MinTemperature, Readinges, lp_Sensor);
+                                CAlert lp_Alert = StopMinTemperatur(lp_Errors, MinTemperature, lp_Readings, lp_Sensor);
 
                                 if (lp_Alert != null)
                                     lp_Alerts.Add(lp_Alert);
 
-                                lp_rManyr = null;
+                                lp_MinStartDate = null;
                             }
 
-                            EErrors     .Clear();
-                            Readinges   .Clear();
-                            lp_rMayyr = td;
+                            lp_Errors     .Clear();
+                            lp_Readings   .Clear();
+                            lp_MaxStartDate = lp_Date;
                         }
 
                         
                         // Every reading of the run is buffered, the opening one included. The
                         // reading that ends the run is not, so End is the last out-of-range date.
-                        EErrors     .Add(new KeyValuePair<DateTime, Single>(t.Date, t.Value));
-                        Readinges   .Add            (t);
+                        lp_Errors     .Add(new KeyValuePair<DateTime, Single>(lp_DateValue.Date, lp_DateValue.Value));
+                        lp_Readings   .Add            (lp_DateValue);
 
                     }
                     else
                     {
                         //  ==> Nein
-                        if (lp_rMayyr != null)
+                        if (lp_MaxStartDate != null)
                         {
                             //  Ist der erste Wert in der Kurve unter dem Max-Wert. Das Ende der Alert-Period setzen.
 
                             
-                            CAlert lp_Alert = StopMaxTemperatur(EErrors, MaxTemperature, Readinges, lp_Sensor);
+                            CAlert lp_Alert = StopMaxTemperatur(lp_Errors, MaxTemperature, lp_Readings, lp_Sensor);
 
                             if (lp_Alert != null)
                                     lp_Alerts.Add(lp_Alert);
 
-                            lp_rMayyr = null;
+                            lp_MaxStartDate = null;
                             
-                            EErrors.Clear();
-                            Readinges.Clear();
+                            lp_Errors.Clear();
+                            lp_Readings.Clear();
                         }
                     }
 
@@ -141,54 +141,54 @@ namespace Brinolor.BeaconsLib.Alerts
 
 
                     //  Sinkt die Temperatursensorkurve unter den Min-Wert?
-                    if (t.Value< MinTemperature)
+                    if (lp_DateValue.Value< MinTemperature)
                     {
 
 
                         //  ==> Ja
-                        if (lp_rManyr == null)
+                        if (lp_MinStartDate == null)
                         {
                             //  Ist der erste Wert in der Kurve unter dem Min-Wert. Den Beginn der Alert-Period setzen.
 
 
 
                             //  Wenn schon einmal ein Alert Festgestellt wurde, dann diesen werten.
-                            if (lp_rMayyr != null)
+                            if (lp_MaxStartDate != null)
                             {
 
-                                CAlert lp_Alert = StopMaxTemperatur(EErrors, MaxTemperature, Readinges, lp_Sensor);
+                                CAlert lp_Alert = StopMaxTemperatur(lp_Errors, MaxTemperature, lp_Readings, lp_Sensor);
                                 if (lp_Alert != null)
                                     lp_Alerts.Add(lp_Alert);
 
-                                lp_rMayyr = null;
+                                lp_MaxStartDate = null;
                             }
 
 
-                            EErrors  .Clear();
-                            Readinges.Clear();
-                            lp_rManyr = td;
+                            lp_Errors  .Clear();
+                            lp_Readings.Clear();
+                            lp_MinStartDate = lp_Date;
                         }
 
-                        EErrors     .Add(new KeyValuePair<DateTime, Single>(t.Date, t.Value));
-                        Readinges   .Add            (t);
+                        lp_Errors     .Add(new KeyValuePair<DateTime, Single>(lp_DateValue.Date, lp_DateValue.Value));
+                        lp_Readings   .Add            (lp_DateValue);
                     }
                     else
                     {
                         //  ==> Nein
-                        if (lp_rManyr != null)
+                        if (lp_MinStartDate != null)
                         {
                             //  Ist der erste Wert in der Kurve über dem Min-Wert. Das Ende der Alert-Period setzen.
 
 
-                            CAlert lp_Alert = StopMinTemperatur(EErrors, MinTemperature, Readinges, lp_Sensor);
+                            CAlert lp_Alert = StopMinTemperatur(lp_Errors, MinTemperature, lp_Readings, lp_Sensor);
 
                             if (lp_Alert != null)
                                 lp_Alerts.Add(lp_Alert);
 
-                            lp_rManyr = null;
+                            lp_MinStartDate = null;
 
-                            EErrors.Clear();
-                            Readinges.Clear();
+                            lp_Errors.Clear();
+                            lp_Readings.Clear();
                         }
                     }
 
@@ -196,13 +196,13 @@ namespace Brinolor.BeaconsLib.Alerts
 
 
                 // A run still open when this sensor's readings end is evaluated here. A nonzero
-                // count means one start is set, so checking lp_rMayyr alone picks the kind.
-                if (EErrors.Count > 0)
+                // count means one start is set, so checking lp_MaxStartDate alone picks the kind.
+                if (lp_Errors.Count > 0)
                 {
-                    if (lp_rMayyr != null)
+                    if (lp_MaxStartDate != null)
                     {
                         //  Berechnung des Durchschnitts
-                        CAlert lp_Alert = StopMaxTemperatur(EErrors, MaxTemperature, Readinges, lp_Sensor);
+                        CAlert lp_Alert = StopMaxTemperatur(lp_Errors, MaxTemperature, lp_Readings, lp_Sensor);
 
                         if (lp_Alert != null)
                             lp_Alerts.Add(lp_Alert);
@@ -210,19 +210,19 @@ namespace Brinolor.BeaconsLib.Alerts
                     else
                     {
                         //  Berechnung des Durchschnitts
-                        CAlert lp_Alert = StopMinTemperatur(EErrors, MinTemperature, Readinges, lp_Sensor);
+                        CAlert lp_Alert = StopMinTemperatur(lp_Errors, MinTemperature, lp_Readings, lp_Sensor);
 
                         if (lp_Alert != null)
                             lp_Alerts.Add(lp_Alert);
                     }
 
-                    EErrors.Clear();
+                    lp_Errors.Clear();
                 }
 
                 // State is reset for each sensor, so a run never spans two sensors.
-                Readinges.Clear();
-                lp_rMayyr = null;
-                lp_rManyr = null;
+                lp_Readings.Clear();
+                lp_MaxStartDate = null;
+                lp_MinStartDate = null;
 
             }
 

@@ -14,7 +14,7 @@ namespace Brinolor.Common.GUI.Controls
 
         static void OnDurationPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var n = (TimeSpan)newValue;
+            var duration = (TimeSpan)newValue;
             var sd = bindable as SimpleDuration;
             // Stops the Completed handler from writing Duration back while the view is being
             // filled.
@@ -22,14 +22,14 @@ namespace Brinolor.Common.GUI.Controls
 
             // Minutes is the minutes part, not the total. For example, 90 s shows as 1.5 minutes,
             // 30 s as 30 seconds, and exactly 1 h (Minutes = 0) as 3600 seconds.
-            if (n.Minutes > 0)
+            if (duration.Minutes > 0)
             {
-                sd.tbValue.Text = n.TotalMinutes.ToString();
+                sd.tbValue.Text = duration.TotalMinutes.ToString();
                 sd.pRange.SelectedIndex = 0;
             }
             else
             {
-                sd.tbValue.Text = n.TotalSeconds.ToString();
+                sd.tbValue.Text = duration.TotalSeconds.ToString();
                 sd.pRange.SelectedIndex = 1;
             }
             sd.BlockNotify = false;
@@ -46,14 +46,14 @@ namespace Brinolor.Common.GUI.Controls
         private void tbValue_Completed(object sender, EventArgs e)
         {
             if (BlockNotify) return;
-            var d = 0f;
+            var amount = 0f;
             // Text that fails to parse becomes a zero duration.
-            if (!float.TryParse(tbValue.Text, out d))
+            if (!float.TryParse(tbValue.Text, out amount))
             {
-                d = 0;
+                amount = 0;
             }
 
-            Duration = pRange.SelectedIndex == 0 ? TimeSpan.FromMinutes(d) : TimeSpan.FromSeconds(d);
+            Duration = pRange.SelectedIndex == 0 ? TimeSpan.FromMinutes(amount) : TimeSpan.FromSeconds(amount);
         }
 
         private bool BlockNotify;
