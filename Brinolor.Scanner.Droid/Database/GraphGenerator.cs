@@ -253,7 +253,7 @@ namespace Brinolor.Scanner.Database
                     return;
                 }
 
-                var l_CCAnnotation = new LineAnnotation
+                var l_MaxAnnotation = new LineAnnotation
                 {
                     Type = LineAnnotationType.Horizontal,
                     Y = (t_Script as TemperatureScriptAlert).MaxTemperature,
@@ -266,7 +266,7 @@ namespace Brinolor.Scanner.Database
                     YAxisKey = l_Axis.Key,
                 };
 
-                var l_Coolroom2Annotation = new LineAnnotation
+                var l_MinAnnotation = new LineAnnotation
                 {
                     Type = LineAnnotationType.Horizontal,
                     Y = (t_Script as TemperatureScriptAlert).MinTemperature,
@@ -282,8 +282,8 @@ namespace Brinolor.Scanner.Database
 
                 // Annotations are added on every call, so calling this again for the same script
                 // stacks duplicate lines.
-                t_Model.Annotations.Add(l_CCAnnotation);
-                t_Model.Annotations.Add(l_Coolroom2Annotation);
+                t_Model.Annotations.Add(l_MaxAnnotation);
+                t_Model.Annotations.Add(l_MinAnnotation);
                 
                 //If valid color the line + tag
                 if(l_Series is ThreeColorLineSeries)
@@ -310,7 +310,7 @@ namespace Brinolor.Scanner.Database
                     return;
                 }
 
-                var l_CCAnnotation = new LineAnnotation
+                var l_MaxAnnotation = new LineAnnotation
                 {
                     Type = LineAnnotationType.Horizontal,
                     Y = (t_Script as HumidityScriptAlert).MaxHumidity,
@@ -323,7 +323,7 @@ namespace Brinolor.Scanner.Database
                     YAxisKey = l_Axis.Key,
                 };
 
-                var l_Coolroom2Annotation = new LineAnnotation
+                var l_MinAnnotation = new LineAnnotation
                 {
                     Type = LineAnnotationType.Horizontal,
                     Y = (t_Script as HumidityScriptAlert).MinHumidity,
@@ -336,8 +336,8 @@ namespace Brinolor.Scanner.Database
                     LineStyle = LineStyle.Solid,
                 };
 
-                t_Model.Annotations.Add(l_CCAnnotation);
-                t_Model.Annotations.Add(l_Coolroom2Annotation);
+                t_Model.Annotations.Add(l_MaxAnnotation);
+                t_Model.Annotations.Add(l_MinAnnotation);
 
                 //If valid color the line + tag
                 if (l_Series is ThreeColorLineSeries)
