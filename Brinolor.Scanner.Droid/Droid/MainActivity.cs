@@ -128,7 +128,7 @@ namespace Brinolor.Scanner.Droid
 			NavigationPage.SetHasNavigationBar(app.MainPage, false);
 
 			// Request for permissions, then LoadApplication if granted, kill app if not !
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+			if ((int)Android.OS.Build.VERSION.SdkInt >= (int)BuildVersionCodes.M)
 			{
 				var permissions = new List<string>()
 				{
@@ -220,7 +220,7 @@ namespace Brinolor.Scanner.Droid
 				AndroidBug5497WorkaroundForXamarinAndroid.assistActivity(this, Android.Resource.Id.Content);
 				// The location prompt only informs the user. Its button does nothing, and the
 				// prompt appears only on API 23 and above.
-				if ((int)Android.OS.Build.VERSION.SdkInt >= 23 && !CrossGeolocator.Current.IsGeolocationEnabled)
+				if ((int)Android.OS.Build.VERSION.SdkInt >= (int)BuildVersionCodes.M && !CrossGeolocator.Current.IsGeolocationEnabled)
 				{
 					Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
 					alert.SetTitle(Translation.GetString("dlg_GeolocationIsNeeded_Title"));
