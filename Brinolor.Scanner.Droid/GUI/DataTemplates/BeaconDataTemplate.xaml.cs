@@ -94,7 +94,7 @@ namespace Brinolor.Scanner.GUI.DataTemplates
         {
             if (LastDownloadAction != null)
             {
-                LastDownloadAction.PropertyChanged -= D_PropertyChanged;
+                LastDownloadAction.PropertyChanged -= LastDownloadAction_PropertyChanged;
                 pbProgress.Progress = 0;
             }
             // Only the most recent download in the stack drives the progress bar; earlier ones are
@@ -103,12 +103,12 @@ namespace Brinolor.Scanner.GUI.DataTemplates
 
             if (LastDownloadAction != null)
             {
-                LastDownloadAction.PropertyChanged += D_PropertyChanged;
+                LastDownloadAction.PropertyChanged += LastDownloadAction_PropertyChanged;
                 pbProgress.Progress = LastDownloadAction.Percent;
             }
         }
 
-        private void D_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void LastDownloadAction_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Percent")
                 pbProgress.Progress = (sender as DownloadDataBase).Percent;

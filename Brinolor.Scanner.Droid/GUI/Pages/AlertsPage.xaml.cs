@@ -121,11 +121,11 @@ namespace Brinolor.Scanner.GUI.Pages
 
 			try
 			{
-				var eIDs = (VM.Beacon as BrinolorBeacon_v0_VM).SensorsWW.Select(q => Translation.GetString(q.GetType().Name)).ToList();
-				dpSensors.ItemsSource = eIDs;
+				var sensorNames = (VM.Beacon as BrinolorBeacon_v0_VM).SensorsWW.Select(q => Translation.GetString(q.GetType().Name)).ToList();
+				dpSensors.ItemsSource = sensorNames;
 				// Index 0 triggers SelectedIndexChanged and so the first graph build; an empty
 				// list leaves -1, which the handlers treat as "no sensor".
-				dpSensors.SelectedIndex = eIDs.Count == 0 ? -1 : 0;
+				dpSensors.SelectedIndex = sensorNames.Count == 0 ? -1 : 0;
 			}
 			catch (System.Exception)
 			{
@@ -457,7 +457,7 @@ namespace Brinolor.Scanner.GUI.Pages
 			model.Series.Clear();
 			model.Annotations.Clear();
 
-			float d = 0;
+			float axisPosition = 0;
 			float separation = 1f;
 
 			if (dpSensors.SelectedIndex == -1)
@@ -471,16 +471,16 @@ namespace Brinolor.Scanner.GUI.Pages
 				var axis = GraphGenerator.GetAxis(vSensor);
 				var series = GraphGenerator.GetSeries(vSensor);
 
-				axis.StartPosition = d;
+				axis.StartPosition = axisPosition;
 				// The single value axis takes the whole height, from 0 to 0.95, leaving a small
 				// gap at the top.
-				axis.EndPosition = d + separation - 0.05f;
+				axis.EndPosition = axisPosition + separation - 0.05f;
 
 				GraphGenerator.CenterSeries(series, axis);
 				model.Axes.Add(axis);
 				model.Series.Add(series);
 
-				d += separation;
+				axisPosition += separation;
 			}
 
 			var allPoints = (model.Series.SelectMany(q => (q as OxyPlot.Series.LineSeries).Points)).Select(q => q.X).ToArray();

@@ -162,17 +162,17 @@ namespace Brinolor.Scanner.GUI.Pages
                     foreach (var q in tmpCurrentSensor.Readings)
                     {
                         var tmpDS_R = q as Brinolor.BeaconsLib.Sensors.SensorDataBaseVM;
-                        var tmpList = new Models.Pages.ReadingsPageVM.DSReadingVM();
+                        var tmpReadingVM = new Models.Pages.ReadingsPageVM.DSReadingVM();
 
                         // A reading is marked as an alert when any alert's Readings contains it. The
                         // row colour converter uses this flag.
-                        tmpList.HasAlert = (VM.Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).Alerts.FirstOrDefault(w => w.Readings.Contains(tmpDS_R)) != null;
-                        tmpList.Reading = tmpDS_R;
-                        tmpList.Unit = tmpCurrentSensor.ValueUnit;
+                        tmpReadingVM.HasAlert = (VM.Beacon as Brinolor.BeaconsLib.Models.ViewModels.BrinolorBeacon_v0_VM).Alerts.FirstOrDefault(w => w.Readings.Contains(tmpDS_R)) != null;
+                        tmpReadingVM.Reading = tmpDS_R;
+                        tmpReadingVM.Unit = tmpCurrentSensor.ValueUnit;
 
                         // Inserting at the front reverses the sensor's order, so its last reading
                         // appears at the top.
-                        VM.Readings.Insert(0, tmpList);
+                        VM.Readings.Insert(0, tmpReadingVM);
                     }
 
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>

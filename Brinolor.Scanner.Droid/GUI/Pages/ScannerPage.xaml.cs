@@ -184,9 +184,9 @@ namespace Brinolor.Scanner.GUI.Pages
                     });
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
-                    foreach (BrinolorBeaconBase newItem in e.OldItems)
+                    foreach (BrinolorBeaconBase oldItem in e.OldItems)
                     {
-                        VM.FiltredBeacons.Remove(newItem);
+                        VM.FiltredBeacons.Remove(oldItem);
                     }
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Move:
@@ -211,9 +211,9 @@ namespace Brinolor.Scanner.GUI.Pages
                     }
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
-                    foreach (BrinolorBeaconBase newItem in e.OldItems)
+                    foreach (BrinolorBeaconBase oldItem in e.OldItems)
                     {
-                        newItem.PropertyChanged -= FiltredBeacon_PropertyChanged;
+                        oldItem.PropertyChanged -= FiltredBeacon_PropertyChanged;
                     }
                     break;
                 default:
@@ -227,10 +227,10 @@ namespace Brinolor.Scanner.GUI.Pages
             // are ignored.
             if(e.PropertyName == nameof(BrinolorBeacon_v0_VM.Alerts))
             {
-                BrinolorBeaconBase tBeacons = (BrinolorBeaconBase)sender;
-                if(!ShouldDisplayBeacon(tBeacons))
+                BrinolorBeaconBase tBeacon = (BrinolorBeaconBase)sender;
+                if(!ShouldDisplayBeacon(tBeacon))
                 {
-                    VM.FiltredBeacons.Remove(tBeacons);
+                    VM.FiltredBeacons.Remove(tBeacon);
                 }
                 else
                 {
@@ -318,8 +318,8 @@ namespace Brinolor.Scanner.GUI.Pages
 
             // The toolbar download button needs a v0 beacon; without one the menu is not shown at
             // all.
-            var b = this.SlideMenu.BindingContext as BrinolorBeacon_v0_VM;
-            if (b == null)
+            var beacon = this.SlideMenu.BindingContext as BrinolorBeacon_v0_VM;
+            if (beacon == null)
                 return;
 
             // Přidat funkci do toolbar
@@ -327,9 +327,9 @@ namespace Brinolor.Scanner.GUI.Pages
             {
                 // A download starts only when the connection stack is empty, so a beacon already
                 // being processed is not queued twice.
-                if (b.ConnectionStack.IsEmpty)
+                if (beacon.ConnectionStack.IsEmpty)
                 {
-                    b.DownloadData();
+                    beacon.DownloadData();
                 }
                 else
                 {

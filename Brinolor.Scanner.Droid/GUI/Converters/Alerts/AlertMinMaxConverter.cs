@@ -26,13 +26,13 @@ namespace Brinolor.Scanner.GUI.Converters.Alerts
             {
                 if (value is Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert)
                 {
-                    var a = value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert;
-                    result = (a.Type == CAlert.en_Type.Over) ? a.Max.ToString("0.#") + "°C" : a.Min.ToString("0.#") + "°C";
+                    var alert = value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert;
+                    result = (alert.Type == CAlert.en_Type.Over) ? alert.Max.ToString("0.#") + "°C" : alert.Min.ToString("0.#") + "°C";
                 }
                 else
                 {
-                    var a = value as Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert;
-                    result = (a.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.en_Type.Over) ? a.Max.ToString("0.#") + "%" : a.Min.ToString("0.#") + "%";
+                    var alert = value as Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert;
+                    result = (alert.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.en_Type.Over) ? alert.Max.ToString("0.#") + "%" : alert.Min.ToString("0.#") + "%";
 
                 }
 

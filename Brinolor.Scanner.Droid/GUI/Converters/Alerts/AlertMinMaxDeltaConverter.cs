@@ -26,13 +26,13 @@ namespace Brinolor.Scanner.GUI.Converters.Alerts
             {
                 if ( value is Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert )
                 {
-                    var a =  value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert ;
-                    result = (a.Type == Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert.en_Type.Over) ? a.Delta.ToString("0.#") + "°C " + Translation.GetString("Above") : a.Delta.ToString("0.#") + "°C " + Translation.GetString("Below");
+                    var alert =  value as Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert ;
+                    result = (alert.Type == Brinolor.BeaconsLib.Alerts.TemperatureScriptAlert.CAlert.en_Type.Over) ? alert.Delta.ToString("0.#") + "°C " + Translation.GetString("Above") : alert.Delta.ToString("0.#") + "°C " + Translation.GetString("Below");
                 }
                 else
                 {
-                    var a =  value as  Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert ;
-                    result = (a.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.en_Type.Over) ? a.Delta.ToString("0.#") + "% " + Translation.GetString("Above") : a.Delta.ToString("0.#") + "% " + Translation.GetString("Below");
+                    var alert =  value as  Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert ;
+                    result = (alert.Type == Brinolor.BeaconsLib.Alerts.HumidityScriptAlert.CAlert.en_Type.Over) ? alert.Delta.ToString("0.#") + "% " + Translation.GetString("Above") : alert.Delta.ToString("0.#") + "% " + Translation.GetString("Below");
 
                 }
 

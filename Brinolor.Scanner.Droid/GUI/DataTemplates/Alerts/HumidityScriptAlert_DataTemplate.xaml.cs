@@ -42,11 +42,11 @@ namespace Brinolor.Scanner.GUI.DataTemplates.Alerts
         private void tbMinPeriod_Completed(object sender, EventArgs e)
         {
             if (BlockNotify) return; // ztlumeni 2x zakmitu
-            float s;
+            float period;
             // Text that cannot be parsed becomes a zero period.
-            if (!float.TryParse(tbMinPeriod.Text, out s)) s = 0f;
+            if (!float.TryParse(tbMinPeriod.Text, out period)) period = 0f;
             var alert = BindingContext as HumidityScriptAlert;
-            alert.MinPeriod = pMinPeriodRange.SelectedIndex == 0 ? TimeSpan.FromMinutes(s) : TimeSpan.FromSeconds(s);
+            alert.MinPeriod = pMinPeriodRange.SelectedIndex == 0 ? TimeSpan.FromMinutes(period) : TimeSpan.FromSeconds(period);
             (alert.Beacon as BrinolorBeacon_v0_VM).RecreateAlerts(alert);
         }
 

@@ -53,15 +53,15 @@ namespace Brinolor.Scanner.GUI.DataTemplates.Alerts
         {
             if (BlockNotify)
                 return;
-            if (!float.TryParse(tbMinPeriod.Text, out float ret))
+            if (!float.TryParse(tbMinPeriod.Text, out float period))
             {
                 // Unparsable text stores a zero period.
-                ret = 0.0f;
+                period = 0.0f;
             }
             TemperatureScriptAlert alert = BindingContext as TemperatureScriptAlert;
             alert.MinPeriod = pMinPeriodRange.SelectedIndex == 0 ?
-                TimeSpan.FromMinutes(ret) :
-                TimeSpan.FromSeconds(ret);
+                TimeSpan.FromMinutes(period) :
+                TimeSpan.FromSeconds(period);
             ((alert.Beacon as BrinolorBeacon_v0_VM)).RecreateAlerts(alert);
         }
 
