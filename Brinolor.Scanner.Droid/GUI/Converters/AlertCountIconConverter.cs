@@ -19,9 +19,7 @@ namespace Brinolor.Scanner.GUI.Converters
             
             // A null list yields no image; otherwise any alert for this script shows the warning
             // icon and none shows the OK icon.
-            var result = (alarms==null ) ? null : alarms.Any(q => q.ScriptName == scriptName) ? "Alert.png" : "Alert_Ok.png";
-
-            return result;
+            return (alarms==null ) ? null : alarms.Any(q => q.ScriptName == scriptName) ? "Alert.png" : "Alert_Ok.png";
 
         }
     

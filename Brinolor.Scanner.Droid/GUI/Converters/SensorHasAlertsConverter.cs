@@ -18,9 +18,7 @@ namespace Brinolor.Scanner.GUI.Converters
             var sensor = (SensorBaseVM)values[0];
             var alarms = (IEnumerable<AlertVM>)values[1];
 
-            var result =( sensor == null || alarms==null ) ? null : alarms.Any(q => q.Sensor == sensor) ? "Alert.png" : null;
-
-            return result;
+            return ( sensor == null || alarms==null ) ? null : alarms.Any(q => q.Sensor == sensor) ? "Alert.png" : null;
 
 
         }

@@ -14,9 +14,7 @@ namespace Brinolor.Scanner.GUI.Converters
 
             var currentTimeZone = System.TimeZoneInfo.Local;
 
-            var currentTimeZoneIndex = SettingsVM.GetTimeZoneHelpers().FindIndex(q => q.Id == timeZone);
-
-            return currentTimeZoneIndex;
+            return SettingsVM.GetTimeZoneHelpers().FindIndex(q => q.Id == timeZone);
         }
 
         public object ConvertBack (object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

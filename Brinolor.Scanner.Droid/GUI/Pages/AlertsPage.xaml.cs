@@ -45,9 +45,7 @@ namespace Brinolor.Scanner.GUI.Pages
 
 			mManager = App.BrinolorBeaconsManager;
 
-			var model = CreatePlotModel();
-			
-			Graph.Model = model;
+			Graph.Model = CreatePlotModel();
 
 
 			GraphPopup = new AlertsPageGrap_Popup();

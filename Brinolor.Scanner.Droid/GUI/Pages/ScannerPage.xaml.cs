@@ -372,8 +372,7 @@ namespace Brinolor.Scanner.GUI.Pages
             }
 
             // pridani z nalezenych do view source
-            var matched = VM.BeaconsManagerVM.Beacons.Where(q => ShouldDisplayBeacon(q)).ToArray();
-            foreach (var item in matched)
+            foreach (var item in VM.BeaconsManagerVM.Beacons.Where(q => ShouldDisplayBeacon(q)).ToArray())
             {
                 // Only beacons not already shown are added, so the filtered list never holds
                 // duplicates.

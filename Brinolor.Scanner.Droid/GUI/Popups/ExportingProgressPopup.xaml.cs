@@ -11,10 +11,9 @@ namespace Brinolor.Scanner.GUI.Popups
 			// Must run first so slSettings exists before its binding context is set.
 			InitializeComponent ();
 
-			var vm = SettingsVM.Static;
 			// Binding only the settings grid to the shared settings leaves the rest of the page's
 			// binding context untouched.
-			slSettings.BindingContext = vm;
+			slSettings.BindingContext = SettingsVM.Static;
 		}
 	}
 }
