@@ -106,7 +106,7 @@ namespace Brinolor.Scanner.GUI.Pages
             // A nonzero return from StartScanning is treated as an error code, reported to metrics
             // and shown to the user.
             int error = mManager.StartScanning(TimeSpan.FromSeconds(Settings.ScanningTime));
-            if (error != 0)
+            if (error != BrinolorBeaconsManager.NoError)
             {
                 // Metrika error Scanning
                 HockeyApp.MetricsManager.TrackEvent("ScanningError", new Dictionary<string, string>() { { "ErrorCode", error.ToString() } }, new Dictionary<string, double>() );
